@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class UIHelp : MonoBehaviour 
+{
+	public static byte login = 0;
+	
+	void Awake()
+	{
+	}
+	
+	void Start() 
+	{
+		
+	}
+	
+	void Update()
+	{
+		if (Input.GetKeyDown(KeyCode.Escape)
+		||  Input.GetKeyDown(KeyCode.Home) )
+		{
+			UIManager.Instance.GoUI(enSceneType.SCENE_HELP, enSceneType.SCENE_LOGIN);
+		}
+	}
+	
+	void OnBackIvk()
+	{
+		if (login == 0)
+		{
+			UIManager.Instance.GoUI(enSceneType.SCENE_HELP, enSceneType.SCENE_LOGIN);
+		}
+		else
+		{
+			UIManager.Instance.GoUI(enSceneType.SCENE_HELP, enSceneType.SCENE_SERVER);
+		}
+	}
+	
+}
