@@ -201,7 +201,7 @@ namespace Shared
 			lock(((ICollection)_packetlist).SyncRoot)
 			{
             NPacket newPacket = NPacketPool.GetEnablePacket();
-            newPacket.SysEvent = systemEvent;
+            newPacket.Event = systemEvent;
             _packetlist.Add(newPacket);
 			}
         }

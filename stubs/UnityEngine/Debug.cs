@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine (UnityEngine.dll): only the members this project calls.
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            System.Console.WriteLine("log " + message);
+        }
+    }
+}
