@@ -7,7 +7,7 @@ using System;
 
 public class UIAward : MonoBehaviour 
 {
-	static private AwardType _Type = AwardType.AWARD_1;
+	static private AwardType _Type = AwardType.CARD_1;
 	
 	void Awake()
 	{

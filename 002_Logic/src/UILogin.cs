@@ -308,7 +308,7 @@ public class UILogin : MonoBehaviour
         Debug.Log("_State===========" + _State);
         try
         {
-            if (_State == ProcessType.LOGIN)
+            if (_State == ProcessType.LOGIN || _State == ProcessType.LOGIN_QUICK)
             {
                 try
                 {
@@ -409,6 +409,12 @@ public class UILogin : MonoBehaviour
     }
     void OnExtraResp(UInt16 protocol, UInt16 subcmd, Shared.NPacket packet)
     {
+        if (subcmd == Shared.SubCommand.SUB_GP_GET_NICK)
+        {
+            packet.BeginRead();
+            GameObject.Find("scene_reg/In_username").GetComponentInChildren<UIInput>().label.text = packet.GetString(32);
+            Logic.GameEngine.Instance.Invoke("close");
+        }
     }
     void OnSystemResp(UInt16 protocol, UInt16 subcmd, Shared.NPacket packet)
     {

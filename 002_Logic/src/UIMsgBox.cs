@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public delegate void MsgOkCall();
 public delegate void MsgCancelCall();
 public class UIMsgBox : MonoBehaviour
 {

@@ -463,27 +463,27 @@ public class UINetgame : MonoBehaviour
     /**------------------Game Pakcet-----------------*/
     void OnGameResp(ushort protocol, ushort subcmd, NPacket packet)
     {
-        switch ((ProtocolCmdGameNetGame)subcmd)
+        switch (subcmd)
         {
-            case ProtocolCmdGameNetGame.SUB_S_GAME_START:  //游戏开始
+            case SubCmd.SUB_S_GAME_START:  //游戏开始
                 OnGameStartResp(packet);
                 break;
-            case ProtocolCmdGameNetGame.SUB_S_PLACE_JETTON: //移动下棋
+            case SubCmd.SUB_S_MOVE_CHESS: //移动下棋
                 OnSubMoveChess(packet);
                 break;
-            case ProtocolCmdGameNetGame.SUB_S_GAME_END:  //游戏结束
+            case SubCmd.SUB_S_GAME_END:  //游戏结束
                 OnGameEndResp(packet);
                 break;
-            case ProtocolCmdGameNetGame.SUB_S_MANUAL:  //打谱
+            case SubCmd.SUB_S_CHESS_MANUAL:  //打谱
                 OnGameMANUAL(packet);
                 break;
-            case ProtocolCmdGameNetGame.SUB_S_PIECE_REQ:  //和棋请求
+            case SubCmd.SUB_S_PEACE_REQ:  //和棋请求
                 OnPieceREQ(packet);
                 break;
-            case ProtocolCmdGameNetGame.SUB_S_PIECE_ASN:  //和棋认输
+            case SubCmd.SUB_S_PEACE_ANSWER:  //和棋认输
                 OnPieceASN(packet);
                 break;
-            case ProtocolCmdGameNetGame.SUB_S_REGRET_ANSWER:  //悔棋结果
+            case SubCmd.SUB_S_REGRET_RESULT:  //悔棋结果
                 break;
         }
     }
@@ -831,11 +831,13 @@ public class UINetgame : MonoBehaviour
                             wRuleTimeOutCount -- ;
                             UIMsgBox.Instance.Show(true, "您已超时" + (3-wRuleTimeOutCount) + "次，如果超时超过3次自动判定认输");
                         }
-                        // The give-up request is sent on every one of the local player's timeouts,
-                        // even when wRuleTimeOutCount is still above zero.
-                        NPacket endpacket = NPacketPool.GetEnablePacket();
-                        endpacket.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, (ushort)ProtocolCmdGameNetGame.SUB_C_GIVEUP);
-                        GameEngine.Instance.Send(endpacket, (int)ProtocolCmd.MDM_GF_GAME);
+                        // Once no timeout is left, the next one gives the game up.
+                        else
+                        {
+                            NPacket endpacket = NPacketPool.GetEnablePacket();
+                            endpacket.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_GIVEUP_REQ);
+                            GameEngine.Instance.Send(endpacket, (int)ProtocolCmd.MDM_GF_GAME);
+                        }
                     }
                     else
                     {
@@ -994,7 +996,7 @@ public class UINetgame : MonoBehaviour
                     o_auxiliary_point[(MouseStar_x % 9) + MouseStar_y * 9 + 1].SetActive(true);
                     //发送服务器
                     NPacket movePacket = NPacketPool.GetEnablePacket();
-                    movePacket.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, (ushort)ProtocolCmdGameNetGame.SUB_C_PLACE_JETTON);
+                    movePacket.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_MOVE_CHESS);
                     movePacket.Addbyte(MouseStar_x);
                     // Rows are sent in server orientation, so both sides agree on coordinates
                     // whatever the local color.
@@ -1078,7 +1080,7 @@ public class UINetgame : MonoBehaviour
     void OnDrawPieceOKIvk()
     {
         NPacket packet = NPacketPool.GetEnablePacket();
-        packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, (ushort)ProtocolCmdGameNetGame.SUB_C_PIECE_REQ);
+        packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_PEACE_REQ);
         GameEngine.Instance.Send(packet, (int)ProtocolCmd.MDM_GF_GAME);
 
         UIMsgBox.Instance.Show(true, "和棋请求已发送!");
@@ -1088,7 +1090,7 @@ public class UINetgame : MonoBehaviour
     void OnPieceREQOKIvk()
     {
         NPacket packet = NPacketPool.GetEnablePacket();
-        packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, (ushort)ProtocolCmdGameNetGame.SUB_C_PIECE_ASN);
+        packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_PEACE_ANSWER);
         packet.Addbyte((byte)1);//和棋回应确认
         GameEngine.Instance.Send(packet, (int)ProtocolCmd.MDM_GF_GAME);
     }
@@ -1096,7 +1098,7 @@ public class UINetgame : MonoBehaviour
     void OnPieceREQCancelIvk()
     {
         NPacket packet = NPacketPool.GetEnablePacket();
-        packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, (ushort)ProtocolCmdGameNetGame.SUB_C_PIECE_ASN);
+        packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_PEACE_ANSWER);
         packet.Addbyte((byte)0);//和棋回应拒绝
         GameEngine.Instance.Send(packet, (int)ProtocolCmd.MDM_GF_GAME);
     }

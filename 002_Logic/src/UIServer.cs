@@ -224,6 +224,7 @@ public class UIServer : MonoBehaviour
 	public void Show()
 	{
 		SetSelfView();
+		GameObject.Find("scene_server/dlg_intro").SetActive(Logic.GameEngine.Instance.ShowIntro);
 		if(PlayerPrefs.GetString("xq_music_switch", "on")=="off")
 		{
 			GameObject.Find("scene_server/check_sound").GetComponent<UIToggle>().value = true;

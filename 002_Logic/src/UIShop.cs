@@ -1,12 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using Shared;
+using Logic;
 
-public enum BuyType
-{
-    MONEY,
-    BS
-}
 public class UIShop : MonoBehaviour
 {
     
@@ -100,7 +96,7 @@ public class UIShop : MonoBehaviour
             if (_State == BuyType.BS)
             {
                 NPacket packet = NPacketPool.GetEnablePacket();
-                packet.CreateHead((ushort)MainCmd.MDM_GP_EXTRA, (ushort)ExtraSubCmd.SUB_GP_EXTRA_BUYMONEY_REQ);
+                packet.CreateHead((ushort)MainCmd.MDM_GP_EXTRA, ExtraCmd.SUB_GP_EXP_BUY_SCORE);
                 packet.AddUInt(Logic.GameEngine.Instance.MyUser.Userid);
                 packet.AddInt(300);
                 Logic.GameEngine.Instance.Send(packet, 0);
@@ -126,7 +122,7 @@ public class UIShop : MonoBehaviour
     {
         switch (subcmd)
         {
-            case (ushort)ExtraSubCmd.SUB_GP_EXTRA_BUYMONEY_RES:
+            case ExtraCmd.SUB_GP_EXP_BUY_SCORE:
                 packet.BeginRead();
                 int CityScore = packet.GetInt();
                     if (CityScore > 0)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Datainfo;
 
 /// <summary>
 /// Runs one game of five-in-a-row against the computer on a 15x15 board stored as a flat array,
@@ -466,7 +465,7 @@ public class UISinglegame : MonoBehaviour
 				}
 				
 			}
-			if(num - 15 >=0 && num + 15 < 15){
+			if(num - 15 >=0 && num + 15 < 225){
 				
 				if(Chessboard[num - 15] == 0){
 					Down_Piece (piece_count,num-15);
@@ -668,7 +667,7 @@ public class UISinglegame : MonoBehaviour
 		
 		p_start = false;
 		for (int i =1; i<=5; i++) {
-			if ((num / 15) -i >= 0) {
+			if ((num / 15) -i >= 0 && (num % 15) + i < 15) {
 				if((Chessboard[num -i*14] == p)  && Chessboard[num] != o){
 					commxn += 1;
 				}else{
@@ -683,7 +682,7 @@ public class UISinglegame : MonoBehaviour
 			}
 		}
 		for (int i =1; i<=5; i++) {
-			if ((num / 15) +i < 15 && (num % 15) + i < 15) {
+			if ((num / 15) +i < 15 && (num % 15) - i >= 0) {
 				if((Chessboard[num +i*14] == p ) && Chessboard[num] != o){
 					commxn += 1;
 				}else{

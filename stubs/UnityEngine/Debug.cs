@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         public static void Log(object message)
         {
-            System.Console.WriteLine("log " + message);
+            Engine.Print("log " + message);
         }
     }
 }

@@ -111,7 +111,7 @@ namespace Logic
             MyUser.Invoke(strcmd);
         }
 
-        public void Send(Shared.NPacket pt, int nexttime)
+        public void Send(Shared.NPacket pt, int nexttime = 0)
         {
             MyUser.SendPacket(pt, nexttime);
         }
