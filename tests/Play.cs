@@ -16,10 +16,18 @@ namespace Tests
     {
         public static StringWriter Output;
 
+        /// <summary>
+        /// Runs with each frame: a second player's loop.
+        /// </summary>
+        public static Action Pump;
+
         public static void NewScene(Action before = null)
         {
+            // A new player for each test, so that nothing one test left queued reaches the next.
             GameObject engine = Logic.GameEngine.Instance.gameObject;
             Logic.GameEngine.Instance.CloseFromServer();
+            typeof(Logic.GameEngine).GetField("_user", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(Logic.GameEngine.Instance, new Shared.User(Logic.GameLogic.KIND_ID, Logic.GameLogic.GAME_PLAYER));
             foreach (GameObject root in Engine.Roots.ToArray())
             {
                 if (root != engine)
@@ -27,6 +35,7 @@ namespace Tests
             }
             PlayerPrefs.DeleteAll();
             UILogin._State = ProcessType.NULL;
+            Pump = null;
             Output = new StringWriter();
             Engine.Output = Output;
             Engine.LastError = null;
@@ -41,14 +50,18 @@ namespace Tests
             foreach (string line in lines)
             {
                 Thread.Sleep(Scene.Do(line));
-                Engine.Frame();
+                Frames(1);
             }
         }
 
         public static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
+            {
                 Engine.Frame();
+                if (Pump != null)
+                    Pump();
+            }
         }
 
         /// <summary>
@@ -61,7 +74,7 @@ namespace Tests
             {
                 if (Environment.TickCount - end > 0)
                     return false;
-                Engine.Frame();
+                Frames(1);
                 Thread.Sleep(10);
             }
             return true;
