@@ -143,6 +143,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ComputerPlaysAboveAStoneHemmedInOnBothSides()
+        {
+            Play.NewScene();
+            Play.Do("hide scene_login", "show scene_singlegame");
+            UISinglegame game = GameObject.Find("scene_singlegame").GetComponent<UISinglegame>();
+            Assert.True(Play.Until(() => Play.Field<bool>(game, "Piece_chance")));
+            int[] board = new int[225];
+            board[111] = 1;
+            board[112] = 2;
+            board[113] = 1;
+            int[] moves = Play.Field<int[]>(game, "Save_Piece");
+            moves[1] = 112;
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(UISinglegame).GetField("Chessboard", flags).SetValue(game, board);
+            typeof(UISinglegame).GetField("piece_count", flags).SetValue(game, 3);
+            typeof(UISinglegame).GetMethod("AI", flags).Invoke(game, new object[] { 0, 0, 112 });
+            Assert.Equal(1, board[97]);
+            Assert.Equal(4, board.Count(c => c != 0));
+        }
+
+        [Fact]
         public void BoxesRunTheirCallbacksAndLoadingGivesUpAfterTenSeconds()
         {
             Play.NewScene();
