@@ -137,6 +137,11 @@ namespace Tests
         public void RoomsCheckCoinsSeatThePlayerAndADroppedConnectionReturnsToTheLobby()
         {
             Online.NewScene();
+            GameEngine.Instance.MyUser.GameScore = 500;
+            Play.Do("send scene_server OnNewerIvk1");
+            Assert.Equal("房间已爆满,请稍后再试!", Message);
+
+            Online.NewScene();
             Online.Login("u13", "棋手十三");
             Play.Do("send scene_server OnBeginIvk2");
             Assert.Equal("您的游戏币不足30000，不能进入本房间!", Message);
