@@ -170,6 +170,10 @@ namespace Tests
             var horse = g.m_ChessItem[1, Horse];
             Assert.Null(g.MoveChess(1, 7, 1, 3));
             Assert.Same(horse, g.MoveChess(1, 3, 1, 0));
+            var record = g.m_ChessManualInfo;
+            Assert.Equal((cannon.cbChessID, B, GameLogic.CHESS_CANNON, 1, 3, 1, 0, horse.cbChessID, GameLogic.CHESS_HORSE),
+                (record.cbSourceID, record.cbSourceColor, record.cbSourceChess, record.cbXSourceChessPos, record.cbYSourceChessPos,
+                 record.cbXTargetChessPos, record.cbYTargetChessPos, record.cbUniteID, record.cbUniteChess));
             Assert.Equal((0xFF, 0xFF), (horse.cbXPos, horse.cbYPos));
             Assert.Equal((1, 0), (cannon.cbXPos, cannon.cbYPos));
             Assert.Same(cannon, g.GetChessItem(1, 0));
@@ -178,14 +182,16 @@ namespace Tests
         }
 
         [Fact]
-        public void StepCountsArePerColourSharedAndClearedByReset()
+        public void StepCountsArePerColourPerGameAndClearedByReset()
         {
             var g = Opening();
             g.MoveChess(0, 9, 0, 8);
             g.MoveChess(0, 0, 0, 1);
             g.MoveChess(0, 8, 0, 7);
             Assert.Equal((2, 1), (g.GetStepCount(B), g.GetStepCount(W)));
-            Assert.Equal(2, new GameLogic().GetStepCount(B));
+            var other = Opening();
+            other.MoveChess(0, 9, 0, 8);
+            Assert.Equal((2, 1), (g.GetStepCount(B), g.GetStepCount(W)));
             g.ResetChessBorad();
             Assert.Equal((0, 0), (g.GetStepCount(B), g.GetStepCount(W)));
         }

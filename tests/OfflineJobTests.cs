@@ -68,7 +68,7 @@ namespace Tests
 
             Play.Do("send scene_server OnHelpIvk", "key Escape");
             Assert.False(Play.Shown("scene_help"));
-            Assert.True(Play.Shown("scene_login"));
+            Assert.True(Play.Shown("scene_server"));
         }
 
         [Theory]
@@ -102,6 +102,19 @@ namespace Tests
                 Assert.Equal(mine, board[cell]);
             }
             Assert.Equal(2, Play.Output.ToString().Split('\n').Count(l => l.Contains("WWWWWWWWWWWWWW")));
+            // The computer's reply to the winning move is dropped: seen when the new game gives the
+            // player the first move. Until then, another quick win.
+            for (int round = 0; round < 20 && Play.Field<int>(game, "Pieve_choice") != 1; round++)
+            {
+                Assert.True(Play.Until(() => Play.Field<bool>(game, "Piece_chance")));
+                int[] now = Play.Field<int[]>(game, "Chessboard");
+                int mine = Play.Field<int>(game, "piece_count") % 2 == 1 ? 1 : 2;
+                for (int c = 0; c < 4; c++)
+                    now[c] = mine;
+                Play.Do("send scene_singlegame OnPieceIvk scene_singlegame/board/piece5", "send scene_singlegame OnPieceIvk scene_singlegame/board/piece5");
+                Assert.True(Play.Until(() => Play.Field<int[]>(game, "Chessboard") != now));
+            }
+            Assert.False(Play.Until(() => Play.Field<int>(game, "piece_count") > 0, 2500));
             Assert.Null(Engine.LastError);
         }
 
@@ -173,6 +186,16 @@ namespace Tests
             Assert.Equal("hello", Play.Label("scene_msgbox_ok/lbl_msgbox_msg"));
             Play.Do("send scene_msgbox_ok OnOkIvk");
             Assert.False(Play.Shown("scene_msgbox_ok"));
+            UIMsgBox.Instance.MsgOkCallBack = () =>
+            {
+                UIMsgBox.Instance.MsgOkCallBack = () => called += "next ";
+                UIMsgBox.Instance.Show(true, "next");
+            };
+            UIMsgBox.Instance.Show(true, "first");
+            Play.Do("send scene_msgbox_ok OnOkIvk");
+            Assert.Equal("next", Play.Label("scene_msgbox_ok/lbl_msgbox_msg"));
+            Assert.True(Play.Shown("scene_msgbox_ok"));
+            Play.Do("send scene_msgbox_ok OnOkIvk");
             foreach (string button in new[] { "OnOkIvk", "OnCancelIvk" })
             {
                 UIConfirmBox.Instance.ConfirmCallBack = () => called += "confirm ";
@@ -182,7 +205,7 @@ namespace Tests
                 Play.Do("send scene_msgbox_confirm " + button);
                 Assert.False(Play.Shown("scene_msgbox_confirm"));
             }
-            Assert.Equal("ok confirm cancel ", called);
+            Assert.Equal("ok next confirm cancel ", called);
 
             UILoading.Instance.Show(true);
             Assert.True(Play.Until(() => GameObject.Find("scene_loading/sp_wait").GetComponent<UISprite>().spriteName == "wait_flag_1"));

@@ -104,6 +104,8 @@ namespace Tests
                 Assert.True(Play.Until(() => Play.Shown("scene_reg")));
                 Play.Do("type scene_reg/In_username 棋手十一", "send scene_reg OnCreateIvk");
                 Assert.True(Play.Until(() => Message == "游戏已经有新版本,必须更新才能继续游戏!"));
+                Play.Frames(5);
+                Assert.False(Play.Shown("scene_server"));
                 Play.Do("send scene_msgbox_ok OnOkIvk");
                 Assert.True(Printed("url http://www.baidu.com"));
             }
@@ -249,7 +251,18 @@ namespace Tests
             Play.Do("send scene_rank OnBtnRankIvk");
             Assert.False(Play.Shown("scene_rank/dlg_rank"));
             Assert.True(Play.Until(() => Play.Shown("scene_rank/dlg_rank")));
-            Play.Do("send scene_rank OnBackIvk");
+            Environment.SetEnvironmentVariable("LOGON_SERVER", "127.0.0.79");
+            try
+            {
+                Play.Do("send scene_rank OnBtnRankIvk");
+                Assert.True(Play.Until(() => Message == "读取排行信息失败"));
+                Assert.False(Play.Shown("scene_loading"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LOGON_SERVER", Online.Address);
+            }
+            Play.Do("send scene_msgbox_ok OnOkIvk", "send scene_rank OnBackIvk");
             Assert.True(Play.Shown("scene_server"));
             Play.Do("send scene_server OnBagIvk", "key Escape");
             Assert.True(Play.Shown("scene_server"));

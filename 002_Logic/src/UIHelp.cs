@@ -18,7 +18,7 @@ public class UIHelp : MonoBehaviour
 		if (Input.GetKeyDown(KeyCode.Escape)
 		||  Input.GetKeyDown(KeyCode.Home) )
 		{
-			UIManager.Instance.GoUI(enSceneType.SCENE_HELP, enSceneType.SCENE_LOGIN);
+			OnBackIvk();
 		}
 	}
 	

@@ -430,7 +430,7 @@ public class UILogin : MonoBehaviour
                     {
                         return;
                     }
-                    if (bforceupdate)
+                    if (!bforceupdate)
                     {
                     }
                     else

@@ -55,13 +55,16 @@ public class UIMsgBox : MonoBehaviour
         }
     }
     //OK
+    // The box closes and forgets its callback before the callback runs, so that the callback may
+    // open the box again.
     void OnOkIvk()
     {
-        if (_OkCall != null)
-        {
-            _OkCall();
-        }
+        MsgOkCall call = _OkCall;
         Show(false, "");
         _OkCall = null;
+        if (call != null)
+        {
+            call();
+        }
     }
 }

@@ -139,8 +139,8 @@ public class UINetgame : MonoBehaviour
     private void InitGame()
     {
         mGameLogic = new GameLogic();
-        GameLogic.m_wStepCount[0] = 0;
-        GameLogic.m_wStepCount[1] = 0;
+        mGameLogic.m_wStepCount[0] = 0;
+        mGameLogic.m_wStepCount[1] = 0;
         _bCurrentUser = byte.MaxValue;
         _bBlackUser = byte.MaxValue;
         _bTimerType = TimerType.TIMER_START;
@@ -709,9 +709,7 @@ public class UINetgame : MonoBehaviour
         GameEngine.Instance.MyUser.GameStatus = (byte)enChessGameStatus.GAME_SCENE_START;
         packet.BeginRead();
 
-        // The ushort is cast to byte before widening to short, so base scores above 255 keep only
-        // their low 8 bits.
-        short nBaseScore = (byte)packet.GetUShort();
+        short nBaseScore = (short)packet.GetUShort();
 
         //游戏信息
         _bBlackUser = (byte)packet.GetUShort();
@@ -1475,11 +1473,15 @@ public class UINetgame : MonoBehaviour
             {
                 o_result_score[0].GetComponent<UILabel>().text = UserScore[0].ToString();
                 o_result_score[1].GetComponent<UILabel>().text = UserScore[1].ToString();
+                o_result_iExp[0].GetComponent<UILabel>().text = UserlExp[0].ToString();
+                o_result_iExp[1].GetComponent<UILabel>().text = UserlExp[1].ToString();
             }
             else
             {
                 o_result_score[0].GetComponent<UILabel>().text = UserScore[1].ToString();
                 o_result_score[1].GetComponent<UILabel>().text = UserScore[0].ToString();
+                o_result_iExp[0].GetComponent<UILabel>().text = UserlExp[1].ToString();
+                o_result_iExp[1].GetComponent<UILabel>().text = UserlExp[0].ToString();
             }
             PlaySound(SoundType.CALLSCORE);
         }

@@ -15,7 +15,7 @@ public class UIPerson : MonoBehaviour
     
 	void OnBackIvk()
 	{
-		UIManager.Instance.GoUI(enSceneType.SCENE_HELP, enSceneType.SCENE_SERVER);
+		UIManager.Instance.GoUI(enSceneType.SCENE_PERSON, enSceneType.SCENE_SERVER);
 	}
     public void ShowPersonInfo()
     {

@@ -52,6 +52,7 @@ public class UIRank : MonoBehaviour
 
         if (www.error != null)
         {
+            UILoading.Instance.Show(false);
             UIMsgBox.Instance.Show(true, "读取排行信息失败");
         }
         else
@@ -79,7 +80,7 @@ public class UIRank : MonoBehaviour
     {
         string[] strRankField = strRankData.Split("`".ToCharArray());
         string strNick = strRankField[0];
-        string strScore = strRankField[1];
+        string strScore = strRankField.Length > 1 ? strRankField[1] : "";
         o_user_nick[idx].GetComponent<UILabel>().text = strNick;
         o_user_score[idx].GetComponent<UILabel>().text = strScore.ToString();
     }

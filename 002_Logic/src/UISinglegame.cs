@@ -74,13 +74,17 @@ public class UISinglegame : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Resets the board and stones, then draws who starts; Pieve_choice 1 means the player moves
-	/// first, 2 means the computer does.
+	/// Resets the board, stones and zoom, and drops a move still pending from the last game, then
+	/// draws who starts; Pieve_choice 1 means the player moves first, 2 means the computer does.
 	/// </summary>
 	public void IntGame(){
+		CancelInvoke();
+		Scale_bool = false;
+		o_singlegame.transform.parent.localPosition = Piece_V3 = new Vector3 (0, 0, 0);
+		o_singlegame.transform.localScale = new Vector3 (1, 1, 1);
 		piece_count = 0;
 		Chessboard = new int[225];
-		for (int i=0;i<225;i++) {
+		for (int i=0;i<226;i++) {
 			if(Piece[i] != null)
 				Destroy(Piece[i]);
 		}
@@ -397,6 +401,9 @@ public class UISinglegame : MonoBehaviour
 	/// </summary>
 	public void AI(){
 		Debug.Log("piece_count================"+piece_count);
+		// A full board leaves no move.
+		if (piece_count == piece_gross)
+			return;
 		int num = Save_Piece [piece_count];
 		
 		if (piece_count == 0) {
@@ -488,7 +495,7 @@ public class UISinglegame : MonoBehaviour
 					return false;
 				}
 				
-				if(Chessboard[num - 14] == 0){
+				if(num % 15 + 1 < 15 && Chessboard[num - 14] == 0){
 					Down_Piece (piece_count,num - 14);
 					Piece_chance = true;
 					return false;
@@ -502,7 +509,7 @@ public class UISinglegame : MonoBehaviour
 					return false;
 				}
 				
-				if(Chessboard[num + 14] == 0){
+				if(num % 15 - 1 >= 0 && Chessboard[num + 14] == 0){
 					Down_Piece (piece_count,num + 14);
 					Piece_chance = true;
 					return false;

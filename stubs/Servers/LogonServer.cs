@@ -139,10 +139,13 @@ internal class LogonServer
 
         packet = Servers.Packet(TagDefine.SystemMessage, TagDefine.SystemCommand_SoftVersionRep);
         packet.AddBool(update);
-        packet.AddBool(false);
+        packet.AddBool(update);
         Servers.Send(socket, packet);
+        // A client that must update gets no further.
+        if (update)
+            return;
 
-        uint addr = BitConverter.ToUInt32(IPAddress.Parse(_address).GetAddressBytes(), 0);
+        uint addr = BitConverter.ToUInt32(Dns.GetHostAddresses(_address)[0].GetAddressBytes(), 0);
         foreach (RoomServer room in _rooms)
         {
             packet = Servers.Packet(TagDefine.AccountSystemCommand, SubCommand.SUB_GP_LIST_SERVER);

@@ -194,6 +194,11 @@ namespace UnityEngine
             invokes.Add(pending);
         }
 
+        internal static void CancelInvokes(MonoBehaviour target)
+        {
+            invokes.RemoveAll(p => ReferenceEquals(p.target, target));
+        }
+
         private static void RunInvokes()
         {
             int now = Environment.TickCount;

@@ -24,6 +24,11 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time);
         }
 
+        public void CancelInvoke()
+        {
+            Engine.CancelInvokes(this);
+        }
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)

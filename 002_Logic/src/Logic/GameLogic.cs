@@ -82,9 +82,9 @@ namespace Logic
 
 
         /// <summary>
-        /// Static, so the step counts are shared by every GameLogic instance.
+        /// Moves made by each colour, indexed by colour minus one.
         /// </summary>
-        public static Int16[] m_wStepCount = new Int16[2];
+        public Int16[] m_wStepCount = new Int16[2];
         public Int16 GetStepCount(byte cbColor)
         {
             // Any colour other than BLACK_CHESS reads slot 1.
@@ -209,6 +209,7 @@ namespace Logic
                 mChessManualInfo.cbUniteID = pTargetChessItem.cbChessID;
                 mChessManualInfo.cbUniteChess = pTargetChessItem.cbChess;
             }
+            m_ChessManualInfo = mChessManualInfo;
 
             // Colour 1 or 2 maps to index 0 or 1.
             m_wStepCount[pSourceChessItem.cbColor - 1]++;
