@@ -94,6 +94,23 @@ namespace Tests
         }
 
         [Fact]
+        public void HostNameIsLookedUp()
+        {
+            TcpListener any = TcpListener.Create(0);
+            any.Start();
+            try
+            {
+                probe.Connect(Dns.GetHostName(), ((IPEndPoint)any.LocalEndpoint).Port);
+                probe.Pump(() => probe.Events.Count > 0);
+                Assert.Equal(new[] { SystemEvents.CONNECT_SUCCESS }, probe.Events);
+            }
+            finally
+            {
+                any.Stop();
+            }
+        }
+
+        [Fact]
         public void RefusedConnectGivesTheFailureAndAllowsAnotherTry()
         {
             int port = Port;

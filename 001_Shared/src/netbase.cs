@@ -27,15 +27,14 @@ namespace Shared
 
                 IPAddress address;
 
-                // Host names are recognised only by these substrings. Anything else must be a
-                // literal address, or Parse throws and the exception is rethrown.
+                // Anything that is not a literal address is a host name and is looked up.
                 if (host == "localhost")
                     address = Dns.GetHostEntry("localhost").AddressList[0];
                 else if ((host.Contains(".com")) || (host.Contains(".net")) || (host.Contains(".org")))
                     address = Dns.GetHostEntry(host).AddressList[0];
-                else
+                else if (!IPAddress.TryParse(host, out address))
                 {
-                    address = IPAddress.Parse(host);
+                    address = Dns.GetHostEntry(host).AddressList[0];
                 }
 
                 // A connect call while a socket is still live does nothing.

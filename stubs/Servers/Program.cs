@@ -40,7 +40,7 @@ public static class Servers
 
     internal static TcpListener Listen(string address, int port)
     {
-        TcpListener listener = new TcpListener(IPAddress.Parse(address), port);
+        TcpListener listener = new TcpListener(Dns.GetHostAddresses(address)[0], port);
         listener.Start();
         return listener;
     }
