@@ -17,7 +17,7 @@ namespace Tests
             public List<SystemEvents> Events = new List<SystemEvents>();
             public List<string> Packets = new List<string>();
 
-            protected override void PareseSystemMsg(SystemEvents evt)
+            protected override void ParseSystemMsg(SystemEvents evt)
             {
                 Events.Add(evt);
             }

@@ -98,9 +98,9 @@ public class UILogin : MonoBehaviour
     void RegisterEvent()
     {
         //System Event
-        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.SystemBreak, new Shared.SystemEventHandle(OnConnectSuccess));
-        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.ConnectFailed, new Shared.SystemEventHandle(OnConnectFail));
-        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.DisConnected, new Shared.SystemEventHandle(OnDisConnect));
+        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.CONNECT_SUCCESS, new Shared.SystemEventHandle(OnConnectSuccess));
+        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.CONNECT_FAIL, new Shared.SystemEventHandle(OnConnectFail));
+        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.DISCONNECT, new Shared.SystemEventHandle(OnDisConnect));
         //time event
         Logic.GameEngine.Instance.AddTimeEventHandle(Shared.TimeEvents.LogonError, new Shared.TimeEventHandle(OnLogonError));
         Logic.GameEngine.Instance.AddTimeEventHandle(Shared.TimeEvents.LogonFinish, new Shared.TimeEventHandle(OnLogonFinish));
@@ -276,9 +276,9 @@ public class UILogin : MonoBehaviour
 
         //NICK
         //System Event
-        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.SystemBreak, new Shared.SystemEventHandle(OnConnectSuccess));
-        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.ConnectFailed, new Shared.SystemEventHandle(OnConnectFail));
-        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.DisConnected, new Shared.SystemEventHandle(OnDisConnect));
+        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.CONNECT_SUCCESS, new Shared.SystemEventHandle(OnConnectSuccess));
+        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.CONNECT_FAIL, new Shared.SystemEventHandle(OnConnectFail));
+        Logic.GameEngine.Instance.AddSystemEventHandle(Shared.SystemEvents.DISCONNECT, new Shared.SystemEventHandle(OnDisConnect));
         //packet
         Logic.GameEngine.Instance.AddPacketHandle(Shared.TagDefine.ExtraDefine, new Shared.PacketHandle(OnExtraResp));
         try

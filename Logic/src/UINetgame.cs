@@ -266,7 +266,7 @@ public class UINetgame : MonoBehaviour
                 UpdateUserView();
                 UILoading.Instance.Show(false);
                 break;
-            case TableEvents.DISCONNNECT:
+            case TableEvents.DISCONNECT:
                 // byte.MaxValue hides every ready marker.
                 SetUserReady(byte.MaxValue, false);
                 break;
@@ -292,7 +292,7 @@ public class UINetgame : MonoBehaviour
             {
                 byte viewid = ChairToView((byte)i);
 
-                tagUserData tud = GameEngine.Instance.MyUser.TableUseList[(int)i];
+                tagUserData tud = GameEngine.Instance.MyUser.TableUserList[(int)i];
                 // 桌子上有人
                 if (tud != null)
                 {

@@ -31,7 +31,7 @@ public class UIServer : MonoBehaviour
 
     void RegisterEvent()
     {
-        Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.LOGON_FAIL, new SystemEventHandle(OnConnectFail));
+        Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.CONNECT_FAIL, new SystemEventHandle(OnConnectFail));
         Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.DISCONNECT, new SystemEventHandle(OnDisConnect));
         Logic.GameEngine.Instance.AddTimeEventHandle(TimeEvents.ROOM_LOGON_SUCCESS, new TimeEventHandle(OnRoomLogonSuccess));
         Logic.GameEngine.Instance.AddTimeEventHandle(TimeEvents.ROOM_LOGON_ERROR, new TimeEventHandle(OnRoomLogonError));

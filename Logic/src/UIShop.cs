@@ -53,7 +53,7 @@ public class UIShop : MonoBehaviour
     void RegisterEvent()
     {
         Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.CONNECT_SUCCESS, new SystemEventHandle(OnConnectSuccess));
-        Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.LOGON_FAIL, new SystemEventHandle(OnConnectFail));
+        Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.CONNECT_FAIL, new SystemEventHandle(OnConnectFail));
         Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.DISCONNECT, new SystemEventHandle(OnDisConnect));
         Logic.GameEngine.Instance.AddPacketHandle((ushort)MainCmd.MDM_GP_EXTRA, OnExtraResp);
     }

@@ -2,19 +2,12 @@ using System;
 
 namespace Shared
 {
-    /// <summary>
-    /// The screens give some events other names; each alias has the value of the event it means.
-    /// </summary>
     public enum SystemEvents
     {
         NOTHING = 0,
         DISCONNECT = 1,
         CONNECT_SUCCESS = 2,
         CONNECT_FAIL = 3,
-        SystemBreak = CONNECT_SUCCESS,
-        ConnectFailed = CONNECT_FAIL,
-        LOGON_FAIL = CONNECT_FAIL,
-        DisConnected = DISCONNECT,
     }
 
     public enum TimeEvents
@@ -39,7 +32,7 @@ namespace Shared
         USER_SCORE_CHANGE = 5,
         DATA_CONFIG_COMPLETE = 6,
         CONNECT_SUC = 7,
-        DISCONNNECT = 8,
+        DISCONNECT = 8,
         RESET_TABLE = 9,
     }
 

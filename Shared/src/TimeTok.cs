@@ -64,7 +64,7 @@ namespace Shared
         /// <summary>
         /// Overload for one int and one string.
         /// </summary>
-        public TimeTok(TimeEvents evt, int nextTime, int arg1, string atgstr2)
+        public TimeTok(TimeEvents evt, int nextTime, int arg1, string arg2)
         {
             _evt = TimeEvents.NONE;
             _nextTime = 0;
@@ -75,7 +75,7 @@ namespace Shared
             _nextTime = Timer.time + nextTime;
             _arg[0] = arg1;
             // The string goes into slot 1, not 0, so _argstr[0] stays "".
-            _argstr[1] = atgstr2;
+            _argstr[1] = arg2;
         }
 
         public TimeTok(TimeEvents evt, int nextTime, int arg1, int arg2, int arg3)

@@ -49,7 +49,7 @@ namespace Shared
         /// <summary>
         /// The users at the player's table by chair; null for an empty chair.
         /// </summary>
-        public tagUserData[] TableUseList
+        public tagUserData[] TableUserList
         {
             get { return _tableUsers; }
         }
@@ -201,7 +201,7 @@ namespace Shared
             return 0xFF;
         }
 
-        protected override void PareseSystemMsg(SystemEvents evt)
+        protected override void ParseSystemMsg(SystemEvents evt)
         {
             if (_bRoom && evt == SystemEvents.CONNECT_SUCCESS)
             {
@@ -217,7 +217,7 @@ namespace Shared
                 return;
             }
             if (_bRoom && evt == SystemEvents.DISCONNECT)
-                OnTableEvent(TableEvents.DISCONNNECT, Userid);
+                OnTableEvent(TableEvents.DISCONNECT, Userid);
 
             SystemEventHandle handle;
             if (_systemHandles.TryGetValue(evt, out handle))

@@ -144,7 +144,7 @@ namespace Shared
                         {
                             if (packet.Event != SystemEvents.NOTHING)
                             {
-                                PareseSystemMsg(packet.Event);
+                                ParseSystemMsg(packet.Event);
                             }
                             else
                             {
@@ -172,12 +172,12 @@ namespace Shared
             }
         }
 
-        protected virtual void PareseSystemMsg(SystemEvents evt)
+        protected virtual void ParseSystemMsg(SystemEvents evt)
         {
 
         }
 
-        protected virtual void ParsePacket(NPacket packetOne)
+        protected virtual void ParsePacket(NPacket packet)
         {
 
         }
