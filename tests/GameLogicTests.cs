@@ -13,7 +13,7 @@ namespace Tests
         static GameLogic Opening()
         {
             var g = new GameLogic();
-            g.ResetChessBorad();
+            g.ResetChessBoard();
             return g;
         }
 
@@ -24,7 +24,7 @@ namespace Tests
                 item.cbXPos = item.cbYPos = 0xFF;
             foreach (var (color, index, x, y) in pieces.Where(p => p.x >= 0))
                 (g.m_ChessItem[color - 1, index].cbXPos, g.m_ChessItem[color - 1, index].cbYPos) = ((byte)x, (byte)y);
-            g.SwitchPlayChessBorad();
+            g.SwitchPlayChessBoard();
             return g;
         }
 
@@ -50,7 +50,7 @@ namespace Tests
             Assert.Equal(".6.....6.", Row(cannons));
             Assert.Equal("7.7.7.7.7", Row(soldiers));
             Assert.Same(g.GetChessItem(4, (byte)back), g.m_ChessItem[c - 1, General]);
-            Assert.Equal(32, g.m_ChessBorad.Cast<tagChessItem>().Count(p => p != null));
+            Assert.Equal(32, g.m_ChessBoard.Cast<tagChessItem>().Count(p => p != null));
             foreach (var item in g.m_ChessItem)
                 Assert.Same(item, g.GetChessItem(item.cbXPos, item.cbYPos));
         }
@@ -192,7 +192,7 @@ namespace Tests
             var other = Opening();
             other.MoveChess(0, 9, 0, 8);
             Assert.Equal((2, 1), (g.GetStepCount(B), g.GetStepCount(W)));
-            g.ResetChessBorad();
+            g.ResetChessBoard();
             Assert.Equal((0, 0), (g.GetStepCount(B), g.GetStepCount(W)));
         }
 
@@ -239,7 +239,7 @@ namespace Tests
             var rook = g.m_ChessItem[0, Rook];
             rook.cbYPos = 5;
             g.m_ChessItem[1, Rook].cbXPos = g.m_ChessItem[1, Rook].cbYPos = 0xFF;
-            g.SwitchPlayChessBorad();
+            g.SwitchPlayChessBoard();
             Assert.Same(rook, g.GetChessItem(0, 5));
             Assert.Null(g.GetChessItem(0, 9));
             Assert.Null(g.GetChessItem(0, 0));

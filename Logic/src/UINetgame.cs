@@ -146,7 +146,7 @@ public class UINetgame : MonoBehaviour
         _bTimerType = TimerType.TIMER_START;
         _bChessColor = byte.MaxValue;
 
-        delChessBorad();
+        delChessBoard();
 
         for (int i = 0; i < 2; i++)
         {
@@ -510,10 +510,10 @@ public class UINetgame : MonoBehaviour
         // gets CHESS_COLOR_BLACK + 1. Every row flip and sprite choice depends on this being set
         // before the board is built.
         _bChessColor = _bBlackUser == GetSelfChair() ? (byte)((enChessColor.CHESS_COLOR_BLACK + 1)) : (byte)((enChessColor.CHESS_COLOR_RED + 1));
-        // The logic board must be reset before setChessBorad, which reads m_ChessItem to create
+        // The logic board must be reset before setChessBoard, which reads m_ChessItem to create
         // the 32 sprites.
-        mGameLogic.ResetChessBorad();
-        setChessBorad();
+        mGameLogic.ResetChessBoard();
+        setChessBoard();
 
         uint nid = GameEngine.Instance.MyUser.Self.ChairID;
 
@@ -653,7 +653,7 @@ public class UINetgame : MonoBehaviour
             MoveChessFlag = false;
 
             //清空棋子
-            delChessBorad();
+            delChessBoard();
 
             SetUserClock(byte.MaxValue, 0, TimerType.TIMER_NULL);
 
@@ -768,7 +768,7 @@ public class UINetgame : MonoBehaviour
         byte cbMedStepCount = packet.GetByte();
         byte cbMinStepCount = packet.GetByte();        
         _bChessColor = _bBlackUser == GetSelfChair() ? (byte)((enChessColor.CHESS_COLOR_BLACK + 1)) : (byte)((enChessColor.CHESS_COLOR_RED + 1));
-        mGameLogic.ResetChessBorad();
+        mGameLogic.ResetChessBoard();
 
         // The server sends the pieces ordered by color. When the local player is not black, the
         // two color halves are swapped so that m_ChessItem[0] always holds the local side.
@@ -790,10 +790,10 @@ public class UINetgame : MonoBehaviour
                 }
             }
         }
-        // The sprites are built before SwitchPlayChessBorad runs, so they are placed from the
+        // The sprites are built before SwitchPlayChessBoard runs, so they are placed from the
         // piece positions as copied above.
-        SwitchPlaySetChessBorad();
-        mGameLogic.SwitchPlayChessBorad();
+        SwitchPlaySetChessBoard();
+        mGameLogic.SwitchPlayChessBoard();
 
         SetUserClock(_bCurrentUser, 30, TimerType.TIMER_SCORE);
 
@@ -1276,7 +1276,7 @@ public class UINetgame : MonoBehaviour
         }
     }
 
-    void SwitchPlaySetChessBorad()
+    void SwitchPlaySetChessBoard()
     {
         int num = 0;
         for (byte i = 0; i < 2; i++)
@@ -1346,7 +1346,7 @@ public class UINetgame : MonoBehaviour
         }
     }
 
-    void setChessBorad()
+    void setChessBoard()
     {
         int num = 0;
         for (byte i = 0; i < 2; i++)
@@ -1410,7 +1410,7 @@ public class UINetgame : MonoBehaviour
         }
     }
     //清空棋子
-    void delChessBorad()
+    void delChessBoard()
     {
         // Destroys all 32 piece sprites and nulls the slots, so a new set can be created by the
         // next board setup.

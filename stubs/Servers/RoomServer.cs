@@ -337,7 +337,7 @@ internal class RoomServer
         table.BlackChair = (ushort)Random.Shared.Next(GameLogic.GAME_PLAYER);
         table.Turn = table.BlackChair;
         table.Logic = new GameLogic();
-        table.Logic.ResetChessBorad();
+        table.Logic.ResetChessBoard();
         table.Playing = true;
         table.PeaceAsker = -1;
         foreach (Player one in table.Chairs)
@@ -369,7 +369,7 @@ internal class RoomServer
                 byte yt = packet.GetByte();
                 if (player.Chair != table.Turn || xs > 8 || xt > 8 || ys > 9 || yt > 9)
                     return;
-                tagChessItem source = table.Logic.m_ChessBorad[xs, ys];
+                tagChessItem source = table.Logic.m_ChessBoard[xs, ys];
                 if (source == null || source.cbColor != Colour(table, player.Chair)
                     || !table.Logic.IsWalkLegality(source, xt, yt))
                     return;

@@ -74,11 +74,11 @@ namespace Logic
         public tagChessManual m_ChessManualInfo = new tagChessManual();
 
         /// <summary>
-        /// m_ChessItem holds every piece by [colour index, piece index]; m_ChessBorad holds
+        /// m_ChessItem holds every piece by [colour index, piece index]; m_ChessBoard holds
         /// references to the same objects by [x, y]. Both must change together.
         /// </summary>
         public tagChessItem[,] m_ChessItem = new tagChessItem[2, 16];
-        public tagChessItem[,] m_ChessBorad = new tagChessItem[9, 10];
+        public tagChessItem[,] m_ChessBoard = new tagChessItem[9, 10];
 
 
         /// <summary>
@@ -93,30 +93,30 @@ namespace Logic
 
         public tagChessItem GetChessItem(byte cbXPos, byte cbYPos)
         {
-            return m_ChessBorad[cbXPos, cbYPos];
+            return m_ChessBoard[cbXPos, cbYPos];
         }
 
-        public void SwitchPlayChessBorad()
+        public void SwitchPlayChessBoard()
         {
             // Rebuilds the board from the piece list and leaves captured pieces off it.
-            Array.Clear(m_ChessBorad, 0, m_ChessBorad.Length);
+            Array.Clear(m_ChessBoard, 0, m_ChessBoard.Length);
 
             for (byte i = 0; i < 2; i++)
             {
                 for (byte j = 0; j < 16; j++)
                 {
-                    // All 32 entries must be set, as ResetChessBorad does, or this throws.
+                    // All 32 entries must be set, as ResetChessBoard does, or this throws.
                     if (0xFF == m_ChessItem[i, j].cbXPos && 0xFF == m_ChessItem[i, j].cbYPos)
                         continue;
 
-                    m_ChessBorad[m_ChessItem[i, j].cbXPos, m_ChessItem[i, j].cbYPos] = m_ChessItem[i, j];
+                    m_ChessBoard[m_ChessItem[i, j].cbXPos, m_ChessItem[i, j].cbYPos] = m_ChessItem[i, j];
                 }
             }
 
             return;
         }
 
-        public void ResetChessBorad()
+        public void ResetChessBoard()
         {
             // Back rank by column: rook, horse, elephant, kavass, general and back again. The
             // general lands on column 4 and piece index 4, which IsGameFinish and IsKingDanger
@@ -125,7 +125,7 @@ namespace Logic
 
             Array.Clear(m_wStepCount, 0, m_wStepCount.Length);
             Array.Clear(m_ChessItem, 0, m_ChessItem.Length);
-            Array.Clear(m_ChessBorad, 0, m_ChessBorad.Length);
+            Array.Clear(m_ChessBoard, 0, m_ChessBoard.Length);
 
             byte cbYPos = 0;
             for (byte i = 0; i < 2; i++)
@@ -144,7 +144,7 @@ namespace Logic
                     m_ChessItem[i, index].cbChessID = cbXPos;
                     m_ChessItem[i, index].cbChess = cbChessLayout[cbXPos];
                     m_ChessItem[i, index].cbColor = (byte)(1 + i);
-                    m_ChessBorad[cbXPos, cbYPos] = m_ChessItem[i, index];
+                    m_ChessBoard[cbXPos, cbYPos] = m_ChessItem[i, index];
 
                     index++;
                 }
@@ -159,7 +159,7 @@ namespace Logic
                     m_ChessItem[i, index].cbChess = CHESS_SOLDIER;
                     m_ChessItem[i, index].cbChessID = index;
                     m_ChessItem[i, index].cbColor = (byte)(1 + i);
-                    m_ChessBorad[cbXPos * 2, cbYPos] = m_ChessItem[i, index];
+                    m_ChessBoard[cbXPos * 2, cbYPos] = m_ChessItem[i, index];
 
                     index++;
                 }
@@ -174,7 +174,7 @@ namespace Logic
                     m_ChessItem[i, index].cbChess = CHESS_CANNON;
                     m_ChessItem[i, index].cbChessID = index;
                     m_ChessItem[i, index].cbColor = (byte)(1 + i);
-                    m_ChessBorad[1 + j * 6, cbYPos] = m_ChessItem[i, index];
+                    m_ChessBoard[1 + j * 6, cbYPos] = m_ChessItem[i, index];
 
                     index++;
                 }
@@ -189,8 +189,8 @@ namespace Logic
         /// </summary>
         public tagChessItem MoveChess(byte cbXSourcePos, byte cbYSourcePos, byte cbXTargetPos, byte cbYTargetPos)
         {
-            tagChessItem pSourceChessItem = m_ChessBorad[cbXSourcePos, cbYSourcePos];
-            tagChessItem pTargetChessItem = m_ChessBorad[cbXTargetPos, cbYTargetPos];
+            tagChessItem pSourceChessItem = m_ChessBoard[cbXSourcePos, cbYSourcePos];
+            tagChessItem pTargetChessItem = m_ChessBoard[cbXTargetPos, cbYTargetPos];
 
             tagChessManual mChessManualInfo = new tagChessManual();
             mChessManualInfo.cbXSourceChessPos = cbXSourcePos;
@@ -220,8 +220,8 @@ namespace Logic
 
             // The source is cleared before the target is set, so a move onto its own square leaves
             // the piece in place.
-            m_ChessBorad[cbXSourcePos, cbYSourcePos] = null;
-            m_ChessBorad[cbXTargetPos, cbYTargetPos] = pSourceChessItem;
+            m_ChessBoard[cbXSourcePos, cbYSourcePos] = null;
+            m_ChessBoard[cbXTargetPos, cbYTargetPos] = pSourceChessItem;
 
             return pTargetChessItem;
         }
@@ -237,8 +237,7 @@ namespace Logic
             byte cbXSourcePos = pSourceChessItem.cbXPos;
             byte cbYSourcePos = pSourceChessItem.cbYPos;
 
-            tagChessItem mChessItem = new tagChessItem();
-            mChessItem = m_ChessBorad[cbXTargetPos, cbYTargetPos];
+            tagChessItem mChessItem = m_ChessBoard[cbXTargetPos, cbYTargetPos];
             if (mChessItem != null)
             {
                 if (mChessItem.cbColor == pSourceChessItem.cbColor)
@@ -309,7 +308,7 @@ namespace Logic
                         if (WHITE_CHESS == pSourceChessItem.cbColor && cbYTargetPos > 4)
                             return false;
                         // The midpoint square must be empty.
-                        if (null != m_ChessBorad[(cbXSourcePos + cbXTargetPos) / 2, (cbYSourcePos + cbYTargetPos) / 2])
+                        if (null != m_ChessBoard[(cbXSourcePos + cbXTargetPos) / 2, (cbYSourcePos + cbYTargetPos) / 2])
                             return false;
 
                         break;
@@ -332,7 +331,7 @@ namespace Logic
                                     cbYSourcePos : (cbYSourcePos + cbYTargetPos) / 2);
 
 
-                        if (null != m_ChessBorad[nExcursionPosX, nExcursionPosY])
+                        if (null != m_ChessBoard[nExcursionPosX, nExcursionPosY])
                             return false;
 
                         break;
@@ -355,27 +354,27 @@ namespace Logic
                         // move needs none.
                         if (null != mChessItem)
                         {
-                            int nDertaX = 0;
-                            int nDertaY = 0;
+                            int nDeltaX = 0;
+                            int nDeltaY = 0;
 
                             if (cbXTargetPos != cbXSourcePos)
-                                nDertaX = cbXTargetPos > cbXSourcePos ? 1 : -1;
+                                nDeltaX = cbXTargetPos > cbXSourcePos ? 1 : -1;
 
                             if (cbYTargetPos != cbYSourcePos)
-                                nDertaY = cbYTargetPos > cbYSourcePos ? 1 : -1;
+                                nDeltaY = cbYTargetPos > cbYSourcePos ? 1 : -1;
 
                             Boolean bObstruct = false;
                             do
                             {
                                 // (byte)-1 is 255, and adding it to a byte wraps, so this steps
                                 // back by one.
-                                cbXSourcePos += (byte)nDertaX;
-                                cbYSourcePos += (byte)nDertaY;
+                                cbXSourcePos += (byte)nDeltaX;
+                                cbYSourcePos += (byte)nDeltaY;
                                 // Reaching the target decides the move: it is legal only if
                                 // exactly one piece was passed.
                                 if (cbXSourcePos == cbXTargetPos && cbYSourcePos == cbYTargetPos)
                                     return bObstruct;
-                                if (null != m_ChessBorad[cbXSourcePos, cbYSourcePos])
+                                if (null != m_ChessBoard[cbXSourcePos, cbYSourcePos])
                                 {
                                     if (bObstruct) return false;
                                     else bObstruct = true;
@@ -449,7 +448,7 @@ namespace Logic
 
         public bool IsGameFinish(byte cbColor)
         {
-            // Index 4 is the general, as set by ResetChessBorad. The colour has lost once it is
+            // Index 4 is the general, as set by ResetChessBoard. The colour has lost once it is
             // off the board.
             tagChessItem pChessItem = m_ChessItem[
                 cbColor == BLACK_CHESS ? 0 : 1,
@@ -482,7 +481,7 @@ namespace Logic
 
         public bool IsChessDanger(byte cbXTargetPos, byte cbYTargetPos)
         {
-            tagChessItem mChessItem = m_ChessBorad[cbXTargetPos, cbYTargetPos];
+            tagChessItem mChessItem = m_ChessBoard[cbXTargetPos, cbYTargetPos];
             if (null == mChessItem)
                 return false;
 
@@ -521,25 +520,25 @@ namespace Logic
         private Boolean ObstructAnalyse(byte cbXSourcePos, byte cbYSourcePos, byte cbXTargetPos, byte cbYTargetPos)
         {
 
-            int nDertaX = 0;
-            int nDertaY = 0;
+            int nDeltaX = 0;
+            int nDeltaY = 0;
             if (cbXTargetPos != cbXSourcePos)
             {
-                nDertaX = cbXTargetPos > cbXSourcePos ? 1 : -1;
+                nDeltaX = cbXTargetPos > cbXSourcePos ? 1 : -1;
             }
             if(cbYTargetPos != cbYSourcePos)
             {
-                nDertaY = cbYTargetPos > cbYSourcePos ? 1 : -1;
+                nDeltaY = cbYTargetPos > cbYSourcePos ? 1 : -1;
             }
 
             do
             {
-                cbXSourcePos += (byte)nDertaX;
-                cbYSourcePos += (byte)nDertaY;
+                cbXSourcePos += (byte)nDeltaX;
+                cbYSourcePos += (byte)nDeltaY;
                 // Checked before the board read, so the target's own contents are ignored.
                 if (cbXSourcePos == cbXTargetPos && cbYSourcePos == cbYTargetPos)
                     return false;
-            } while (null == m_ChessBorad[cbXSourcePos, cbYSourcePos]);
+            } while (null == m_ChessBoard[cbXSourcePos, cbYSourcePos]);
 
             return true;
         }
