@@ -33,8 +33,8 @@ public class UINetgame : MonoBehaviour
     private bool lightbool;
 
     //开始动画
-    private bool Aanimation;
-    private int AanimationCount;
+    private bool StartAnimation;
+    private int StartAnimationCount;
     //吃效果
     private GameObject o_chi;
     //将军效果
@@ -74,8 +74,8 @@ public class UINetgame : MonoBehaviour
     /// <summary>
     /// 下棋第一个点点击坐标
     /// </summary>
-    private byte MouseStar_x;
-    private byte MouseStar_y;
+    private byte MouseStart_x;
+    private byte MouseStart_y;
     /// <summary>
     /// 下棋第二个点点击坐标
     /// </summary>
@@ -88,7 +88,7 @@ public class UINetgame : MonoBehaviour
     /// <summary>
     /// 下棋第一个点
     /// </summary>
-    private tagChessItem pStarChessItem;
+    private tagChessItem pStartChessItem;
     /// <summary>
     /// 下棋第二个点
     /// </summary>
@@ -128,7 +128,7 @@ public class UINetgame : MonoBehaviour
 
         GameEngine.Instance.SetTableEventHandle(OnTableUserEvent);
 
-        Aanimation = true;
+        StartAnimation = true;
     }
 
     // Use this for initialization
@@ -167,7 +167,7 @@ public class UINetgame : MonoBehaviour
         {
             o_auxiliary_point[i].SetActive(false);
         }
-        AanimationCount = 0;
+        StartAnimationCount = 0;
         o_chi.SetActive(false);
         o_jiang.SetActive(false);
         o_shengli.SetActive(false);
@@ -205,9 +205,9 @@ public class UINetgame : MonoBehaviour
             _nInfoTickCount = System.Environment.TickCount;
         }
 
-        if (Aanimation)
+        if (StartAnimation)
         {
-            AanimationCount += 30;
+            StartAnimationCount += 30;
         }
 
         if (Input.GetKeyDown(KeyCode.Escape))
@@ -286,13 +286,11 @@ public class UINetgame : MonoBehaviour
                 return;
 
             //设置用户信息
-            uint nTableUser = 0;
-
-            for (uint i = nTableUser; i < (uint)2/*TableUserSize*/; ++i)
+            for (uint i = 0; i < GameLogic.GAME_PLAYER; ++i)
             {
                 byte viewid = ChairToView((byte)i);
 
-                tagUserData tud = GameEngine.Instance.MyUser.TableUserList[(int)i];
+                tagUserData tud = GameEngine.Instance.MyUser.TableUserList[i];
                 // 桌子上有人
                 if (tud != null)
                 {
@@ -515,8 +513,6 @@ public class UINetgame : MonoBehaviour
         mGameLogic.ResetChessBoard();
         setChessBoard();
 
-        uint nid = GameEngine.Instance.MyUser.Self.ChairID;
-
         // Every turn clock starts at 30 seconds, whatever the rule values read above.
         SetUserClock(_bCurrentUser, 30, TimerType.TIMER_SCORE);
         PlaySound(SoundType.START);
@@ -533,11 +529,9 @@ public class UINetgame : MonoBehaviour
         byte yTargetPos = packet.GetByte();
 
         _bCurrentUser = (byte)packet.GetUShort();
-        // This value is read but never used.
-        byte _buser = (byte)((_bCurrentUser + 1) % 2);
 
         //剩余时间
-        byte[] bUserClock = new byte[(int)2];
+        byte[] bUserClock = new byte[2];
         bUserClock[0] = (byte)packet.GetUShort();
         bUserClock[1] = (byte)packet.GetUShort();
 
@@ -557,8 +551,7 @@ public class UINetgame : MonoBehaviour
         // here. Own moves were already drawn in OnPieceIvk.
         if (_bCurrentUser == GetSelfChair())
         {
-            tagChessItem oEatChessItem = new tagChessItem();
-            oEatChessItem = mGameLogic.MoveChess(xSourcePos, ySourcePos, xTargetPos, yTargetPos);//通过数据处理移动棋子
+            tagChessItem oEatChessItem = mGameLogic.MoveChess(xSourcePos, ySourcePos, xTargetPos, yTargetPos);//通过数据处理移动棋子
 
             if (oEatChessItem != null)//判断是否吃子     
             {
@@ -571,7 +564,7 @@ public class UINetgame : MonoBehaviour
             tagChessItem MoveChessItem = mGameLogic.GetChessItem(xTargetPos, yTargetPos);
             // The packet rows are in server orientation, so the moved piece is drawn on screen row
             // SUB_C_TurnValue(yTargetPos).
-            Chess[MoveChessItem.cbChessID + 16].transform.localPosition = new Vector3(Start_X + xTargetPos * Chess_Row_Space, Start_Y - SUB_C_TurnValue((byte)(yTargetPos)) * Chess_Line_Space, Start_Z); //移动棋子
+            Chess[MoveChessItem.cbChessID + 16].transform.localPosition = new Vector3(Start_X + xTargetPos * Chess_Row_Space, Start_Y - SUB_C_TurnValue(yTargetPos) * Chess_Line_Space, Start_Z); //移动棋子
 
             //辅助点
             for (int i = 1; i < 91; i++)
@@ -595,7 +588,7 @@ public class UINetgame : MonoBehaviour
             if (isJiang)//判断将军效果
             {
                 o_jiang.SetActive(true);//将军效果激活
-                Invoke("ShowEffecttView", 2.5f);
+                Invoke("ShowEffectView", 2.5f);
             }
 
             // A check sound takes priority over the capture or piece sound.
@@ -608,12 +601,12 @@ public class UINetgame : MonoBehaviour
                 if (oEatChessItem != null)
                 {//判断吃效果
                     o_chi.SetActive(true);//判断吃效果
-                    Invoke("ShowEffecttView", 2.5f);
+                    Invoke("ShowEffectView", 2.5f);
                     PlaySound(SoundType.CHESS_Eatrensheng);
                 }
                 else
                 {
-                    PlaySoundTyep(MoveChessItem.cbChess);
+                    PlaySoundType(MoveChessItem.cbChess);
                 }
             }
         }
@@ -841,8 +834,8 @@ public class UINetgame : MonoBehaviour
                     {
                         UIMsgBox.Instance.Show(true, "对方已超时，如果超时超过3次自动判定认输");
                     }
-                    // The same player's clock is restarted one second later through selftiem.
-                    Invoke("selftiem", 1f);
+                    // The same player's clock is restarted one second later through selftime.
+                    Invoke("selftime", 1f);
                     break;
                 case TimerType.TIMER_END:
                     o_result.SetActive(false);
@@ -857,7 +850,7 @@ public class UINetgame : MonoBehaviour
         }
     }
 
-    void selftiem()
+    void selftime()
     {
         SetUserClock(_bCurrentUser, 30, TimerType.TIMER_SCORE);
     }
@@ -871,25 +864,25 @@ public class UINetgame : MonoBehaviour
         {
             if (!MoveChessFlag)
             {
-                string[] xvy = o.name.Split(new string[] { "chess" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] arr = o.name.Split(new string[] { "chess" }, StringSplitOptions.RemoveEmptyEntries);
                 // Hint objects are named "chessN", with N running from 1 to 90. N - 1 gives the
                 // screen cell: column = (N - 1) % 9 and screen row = (N - 1) / 9. For example
                 // "chess23" gives column 4, row 2.
-                int num = int.Parse(xvy[0]) - 1;
-                MouseStar_x = (byte)(num % 9);
-                MouseStar_y = (byte)(num / 9);
+                int num = int.Parse(arr[0]) - 1;
+                MouseStart_x = (byte)(num % 9);
+                MouseStart_y = (byte)(num / 9);
                 // The board logic is looked up with the server-side row, so the screen row is
                 // passed through SUB_C_TurnValue first.
-                pStarChessItem = mGameLogic.GetChessItem(MouseStar_x, SUB_C_TurnValue((byte)MouseStar_y));
+                pStartChessItem = mGameLogic.GetChessItem(MouseStart_x, SUB_C_TurnValue(MouseStart_y));
                 // A first click only selects a piece when that square holds a piece of the local
                 // player's own color. A click on an empty square or an enemy piece leaves the
                 // selection off.
-                if (pStarChessItem != null && pStarChessItem.cbColor == _bChessColor)
+                if (pStartChessItem != null && pStartChessItem.cbColor == _bChessColor)
                 {
                     MoveChessFlag = true;//自己的子滑动过去
                     o_light.SetActive(true);
-                    lightx = Start_X + MouseStar_x * Chess_Row_Space;
-                    lighty = Start_Y - MouseStar_y * Chess_Line_Space;
+                    lightx = Start_X + MouseStart_x * Chess_Row_Space;
+                    lighty = Start_Y - MouseStart_y * Chess_Line_Space;
                     lightbool = true;
                     lightscale = 1;
                     for (int i = 1; i < 91; i++)
@@ -903,7 +896,7 @@ public class UINetgame : MonoBehaviour
                             // Each of the 9x10 screen cells is checked against the logic board in
                             // server rows. Hint index x + y*9 + 1 matches the 1-based "chessN"
                             // numbering, so index 0 is never used.
-                            if (mGameLogic.IsWalkLegality(pStarChessItem, x, SUB_C_TurnValue(y)))
+                            if (mGameLogic.IsWalkLegality(pStartChessItem, x, SUB_C_TurnValue(y)))
                             {
                                 o_auxiliary_point[(x % 9) + y * 9 + 1].SetActive(true);//显示可以移动的坐标
                             }
@@ -913,21 +906,21 @@ public class UINetgame : MonoBehaviour
             }
             else
             {
-                string[] xvy = o.name.Split(new string[] { "chess" }, StringSplitOptions.RemoveEmptyEntries);
-                int num = int.Parse(xvy[0]) - 1;
+                string[] arr = o.name.Split(new string[] { "chess" }, StringSplitOptions.RemoveEmptyEntries);
+                int num = int.Parse(arr[0]) - 1;
                 MouseLast_x = (byte)(num % 9);
                 MouseLast_y = (byte)(num / 9);
-                pLastChessItem = mGameLogic.GetChessItem(MouseLast_x, SUB_C_TurnValue((byte)MouseLast_y));//获取当前点击的按钮的信息
+                pLastChessItem = mGameLogic.GetChessItem(MouseLast_x, SUB_C_TurnValue(MouseLast_y));//获取当前点击的按钮的信息
                 // Clicking another piece of the same color switches the selection instead of
                 // moving, and the return keeps the move branch from running.
-                if (pLastChessItem != null && pLastChessItem.cbColor == pStarChessItem.cbColor)
+                if (pLastChessItem != null && pLastChessItem.cbColor == pStartChessItem.cbColor)
                 {
-                    pStarChessItem = pLastChessItem;
-                    MouseStar_x = MouseLast_x;
-                    MouseStar_y = MouseLast_y;
+                    pStartChessItem = pLastChessItem;
+                    MouseStart_x = MouseLast_x;
+                    MouseStart_y = MouseLast_y;
                     o_light.SetActive(true);
-                    lightx = Start_X + MouseStar_x * Chess_Row_Space;
-                    lighty = Start_Y - MouseStar_y * Chess_Line_Space;
+                    lightx = Start_X + MouseStart_x * Chess_Row_Space;
+                    lighty = Start_Y - MouseStart_y * Chess_Line_Space;
                     lightbool = true;
                     lightscale = 1;
                     for (int i = 1; i < 91; i++)
@@ -938,7 +931,7 @@ public class UINetgame : MonoBehaviour
                     {
                         for (byte y = 0; y < 10; y++)
                         {
-                            if (mGameLogic.IsWalkLegality(pStarChessItem, x, SUB_C_TurnValue(y)))
+                            if (mGameLogic.IsWalkLegality(pStartChessItem, x, SUB_C_TurnValue(y)))
                             {
                                 o_auxiliary_point[(x % 9) + y * 9 + 1].SetActive(true);
                             }
@@ -947,13 +940,12 @@ public class UINetgame : MonoBehaviour
                     return;
                 }
                 //移动下棋过程
-                else if (mGameLogic.IsWalkLegality(pStarChessItem, MouseLast_x, SUB_C_TurnValue((byte)MouseLast_y)))//判断是不是有效下子
+                else if (mGameLogic.IsWalkLegality(pStartChessItem, MouseLast_x, SUB_C_TurnValue(MouseLast_y)))//判断是不是有效下子
                 {
                     //吃子处理
-                    tagChessItem oEatChessItem = new tagChessItem();
                     // The logic board is moved first, then the sprites. MoveChess returns the
                     // captured piece, or null when the target square was empty.
-                    oEatChessItem = mGameLogic.MoveChess(MouseStar_x, SUB_C_TurnValue(MouseStar_y), MouseLast_x, SUB_C_TurnValue(MouseLast_y));//通过数据处理移动棋子
+                    tagChessItem oEatChessItem = mGameLogic.MoveChess(MouseStart_x, SUB_C_TurnValue(MouseStart_y), MouseLast_x, SUB_C_TurnValue(MouseLast_y));//通过数据处理移动棋子
                     if (oEatChessItem != null)
                     {
                         // Sprites for the opponent's pieces sit at Chess indexes 16-31, so the
@@ -961,7 +953,7 @@ public class UINetgame : MonoBehaviour
                         // fixed spot off the board.
                         Chess[oEatChessItem.cbChessID + 16].transform.localPosition = new Vector3(1055, 735, Start_Z);//吃的子要被摆放在另外位置
                     }
-                    Chess[pStarChessItem.cbChessID].transform.localPosition = new Vector3(Start_X + MouseLast_x * Chess_Row_Space, Start_Y - MouseLast_y * Chess_Line_Space, Start_Z);//移动棋子
+                    Chess[pStartChessItem.cbChessID].transform.localPosition = new Vector3(Start_X + MouseLast_x * Chess_Row_Space, Start_Y - MouseLast_y * Chess_Line_Space, Start_Z);//移动棋子
 
                     //判断吃子
                     if (oEatChessItem != null)
@@ -970,7 +962,7 @@ public class UINetgame : MonoBehaviour
                     }
                     else
                     {
-                        PlaySoundTyep(pStarChessItem.cbChess);
+                        PlaySoundType(pStartChessItem.cbChess);
                     }
 
                     //动态效果
@@ -991,14 +983,14 @@ public class UINetgame : MonoBehaviour
                         o_auxiliary_point[i].SetActive(false);
                     }
                     // Only the source cell of the last move stays marked.
-                    o_auxiliary_point[(MouseStar_x % 9) + MouseStar_y * 9 + 1].SetActive(true);
+                    o_auxiliary_point[(MouseStart_x % 9) + MouseStart_y * 9 + 1].SetActive(true);
                     //发送服务器
                     NPacket movePacket = NPacketPool.GetEnablePacket();
                     movePacket.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_MOVE_CHESS);
-                    movePacket.Addbyte(MouseStar_x);
+                    movePacket.Addbyte(MouseStart_x);
                     // Rows are sent in server orientation, so both sides agree on coordinates
                     // whatever the local color.
-                    movePacket.Addbyte(SUB_C_TurnValue(MouseStar_y));
+                    movePacket.Addbyte(SUB_C_TurnValue(MouseStart_y));
                     movePacket.Addbyte(MouseLast_x);
                     movePacket.Addbyte(SUB_C_TurnValue(MouseLast_y));
                     GameEngine.Instance.Send(movePacket, (int)ProtocolCmd.MDM_GF_GAME);
@@ -1054,7 +1046,6 @@ public class UINetgame : MonoBehaviour
     //聊天
     void OnChatIvk()
     {
-        bool open = !o_chat_panel.active;
         o_chat_panel.SetActive(!o_chat_panel.active);
     }
 
@@ -1089,7 +1080,7 @@ public class UINetgame : MonoBehaviour
     {
         NPacket packet = NPacketPool.GetEnablePacket();
         packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_PEACE_ANSWER);
-        packet.Addbyte((byte)1);//和棋回应确认
+        packet.Addbyte(1);//和棋回应确认
         GameEngine.Instance.Send(packet, (int)ProtocolCmd.MDM_GF_GAME);
     }
     //拒绝别人请求和棋
@@ -1097,7 +1088,7 @@ public class UINetgame : MonoBehaviour
     {
         NPacket packet = NPacketPool.GetEnablePacket();
         packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_PEACE_ANSWER);
-        packet.Addbyte((byte)0);//和棋回应拒绝
+        packet.Addbyte(0);//和棋回应拒绝
         GameEngine.Instance.Send(packet, (int)ProtocolCmd.MDM_GF_GAME);
     }
 
@@ -1299,8 +1290,8 @@ public class UINetgame : MonoBehaviour
                         Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - mGameLogic.m_ChessItem[i, j].cbYPos * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
                         //棋子图片改变
-                        UISprite xicon1 = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon1.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                     else
                     {
@@ -1309,11 +1300,11 @@ public class UINetgame : MonoBehaviour
                         Chess[num].transform.parent = GameObject.Find("scene_netgame/redChess").transform;
                         Chess[num].name = "redChess" + mGameLogic.m_ChessItem[i, j].cbChessID;
                         //摆放棋子坐标
-                        Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - SUB_S_TurnValue((byte)mGameLogic.m_ChessItem[i, j].cbYPos) * Chess_Line_Space, Start_Z);
+                        Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - SUB_S_TurnValue(mGameLogic.m_ChessItem[i, j].cbYPos) * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
                         //棋子图片改变
-                        UISprite xicon = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                 }
                 else//另方棋子使用相反颜色
@@ -1326,19 +1317,19 @@ public class UINetgame : MonoBehaviour
                         Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - mGameLogic.m_ChessItem[i, j].cbYPos * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
 
-                        UISprite xicon = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                     else
                     {
                         Chess[num] = (GameObject)Instantiate(Resources.Load("Prefabs/Chess"));
                         Chess[num].transform.parent = GameObject.Find("scene_netgame/blackChess").transform;
                         Chess[num].name = "blackChess" + mGameLogic.m_ChessItem[i, j].cbChessID;
-                        Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - SUB_S_TurnValue((byte)mGameLogic.m_ChessItem[i, j].cbYPos) * Chess_Line_Space, Start_Z);
+                        Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - SUB_S_TurnValue(mGameLogic.m_ChessItem[i, j].cbYPos) * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
 
-                        UISprite xicon = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                 }
                 num++;
@@ -1365,8 +1356,8 @@ public class UINetgame : MonoBehaviour
                         Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - mGameLogic.m_ChessItem[i, j].cbYPos * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
                         //棋子图片改变
-                        UISprite xicon1 = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon1.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                     else
                     {
@@ -1376,8 +1367,8 @@ public class UINetgame : MonoBehaviour
                         Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - mGameLogic.m_ChessItem[i, j].cbYPos * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
 
-                        UISprite xicon = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                 }
                 else//另方棋子使用相反颜色
@@ -1390,8 +1381,8 @@ public class UINetgame : MonoBehaviour
                         Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - mGameLogic.m_ChessItem[i, j].cbYPos * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
 
-                        UISprite xicon = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("redChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                     else
                     {
@@ -1401,8 +1392,8 @@ public class UINetgame : MonoBehaviour
                         Chess[num].transform.localPosition = new Vector3(Start_X + mGameLogic.m_ChessItem[i, j].cbXPos * Chess_Row_Space, Start_Y - mGameLogic.m_ChessItem[i, j].cbYPos * Chess_Line_Space, Start_Z);
                         Chess[num].transform.localScale = new Vector3(Chess_Size, Chess_Size, 1);
 
-                        UISprite xicon = Chess[num].GetComponentInChildren<UISprite>();
-                        xicon.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
+                        UISprite icon = Chess[num].GetComponentInChildren<UISprite>();
+                        icon.spriteName = ("blackChess_" + mGameLogic.m_ChessItem[i, j].cbChess);
                     }
                 }
                 num++;
@@ -1653,7 +1644,7 @@ public class UINetgame : MonoBehaviour
         }
     }
 
-    private void PlaySoundTyep(byte ChessID)
+    private void PlaySoundType(byte ChessID)
     {
         // Piece type codes 1-7 choose the sound for each kind of piece. Other values play nothing.
         switch (ChessID)
@@ -1682,7 +1673,7 @@ public class UINetgame : MonoBehaviour
         }
     }
 
-    private void ShowEffecttView()
+    private void ShowEffectView()
     {
         o_chi.SetActive(false);
         o_jiang.SetActive(false);
@@ -1693,9 +1684,9 @@ public class UINetgame : MonoBehaviour
     /// </summary>
     void OnBtnSoundIvk()
     {
-        UIToggle xvz = GameObject.Find("scene_netgame/dlg_title_bar/check_sound").GetComponent<UIToggle>();
+        UIToggle toggle = GameObject.Find("scene_netgame/dlg_title_bar/check_sound").GetComponent<UIToggle>();
         // The toggle's checked state means muted, so unchecked saves "on".
-        if (!xvz.value)
+        if (!toggle.value)
         {
             PlayerPrefs.SetString("xq_music_switch", "on");
             GameObject.Find("scene_netgame").GetComponent<AudioSource>().Play();
