@@ -104,7 +104,7 @@ namespace Tests
             Assert.Equal(2, Play.Output.ToString().Split('\n').Count(l => l.Contains("WWWWWWWWWWWWWW")));
             // The computer's reply to the winning move is dropped: seen when the new game gives the
             // player the first move. Until then, another quick win.
-            for (int round = 0; round < 20 && Play.Field<int>(game, "Pieve_choice") != 1; round++)
+            for (int round = 0; round < 20 && Play.Field<int>(game, "Piece_choice") != 1; round++)
             {
                 Assert.True(Play.Until(() => Play.Field<bool>(game, "Piece_chance")));
                 int[] now = Play.Field<int[]>(game, "Chessboard");
@@ -147,7 +147,7 @@ namespace Tests
                 Play.Do("hide scene_login", "show scene_singlegame");
                 game = GameObject.Find("scene_singlegame").GetComponent<UISinglegame>();
             }
-            while (Play.Field<int>(game, "Pieve_choice") != 1);
+            while (Play.Field<int>(game, "Piece_choice") != 1);
             int count = Play.Field<int>(game, "piece_count");
             string clock = Play.Shown("scene_singlegame/dlg_clock_0") ? "scene_singlegame/dlg_clock_0" : "scene_singlegame/dlg_clock_1";
             Assert.Equal("30", Play.Label(clock));

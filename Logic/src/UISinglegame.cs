@@ -58,7 +58,7 @@ public class UISinglegame : MonoBehaviour
 	
 	private bool  WIN ;
 	
-	private int Pieve_choice ;
+	private int Piece_choice ;
 	
 	private bool  SingleBool ;
 
@@ -75,9 +75,9 @@ public class UISinglegame : MonoBehaviour
 	
 	/// <summary>
 	/// Resets the board, stones and zoom, and drops a move still pending from the last game, then
-	/// draws who starts; Pieve_choice 1 means the player moves first, 2 means the computer does.
+	/// draws who starts; Piece_choice 1 means the player moves first, 2 means the computer does.
 	/// </summary>
-	public void IntGame(){
+	public void InitGame(){
 		CancelInvoke();
 		Scale_bool = false;
 		o_singlegame.transform.parent.localPosition = Piece_V3 = new Vector3 (0, 0, 0);
@@ -94,16 +94,16 @@ public class UISinglegame : MonoBehaviour
 		
 		Piece_chance = true;
 		
-		System.Random Random_Sure = new System.Random();
+		System.Random random = new System.Random();
 		// Next(100) yields 0..99, so "<= 50" covers 51 values and the player starts slightly more
 		// than half the time.
-		if (Random_Sure.Next(100) <= 50) {
-			Pieve_choice = 1;
+		if (random.Next(100) <= 50) {
+			Piece_choice = 1;
 			o_clock [0].GetComponent<UIClock> ().SetTimer (30000);
 			o_clock [1].GetComponent<UIClock> ().SetTimer (0);
 			o_clock [1].SetActive (false);
 		} else {
-			Pieve_choice = 2;
+			Piece_choice = 2;
 			// Blocks player taps until the computer's first move, which runs one second later.
 			Piece_chance = false;
 			Invoke("AI",1);
@@ -120,28 +120,28 @@ public class UISinglegame : MonoBehaviour
 		// handled only while zoomed, and a win restarts on the next frame.
 		if (SingleBool) {
 			SingleBool = false;
-			IntGame();
+			InitGame();
 		} else if (Scale_bool) {
 			if (Input.GetMouseButton (0) && Piece_Press) {
 				// Pan is measured from the press point and added to the offset saved at the last
 				// release, then clamped so the board cannot be dragged past its edges.
-				Vector3 localPostion = new Vector3 ((Input.mousePosition.x - MouseLast_x) * Scale_Percentage, (Input.mousePosition.y - MouseLast_y) * Scale_Percentage, 0) + Piece_V3;
-				if (localPostion.x < Piece_Rx) {
-					localPostion.x = Piece_Rx;
+				Vector3 localPosition = new Vector3 ((Input.mousePosition.x - MouseLast_x) * Scale_Percentage, (Input.mousePosition.y - MouseLast_y) * Scale_Percentage, 0) + Piece_V3;
+				if (localPosition.x < Piece_Rx) {
+					localPosition.x = Piece_Rx;
 				}
-				if (localPostion.x > Piece_Lx) {
-					localPostion.x = Piece_Lx;
+				if (localPosition.x > Piece_Lx) {
+					localPosition.x = Piece_Lx;
 				}
-				if (localPostion.y > Piece_Uy) {
-					localPostion.y = Piece_Uy;
+				if (localPosition.y > Piece_Uy) {
+					localPosition.y = Piece_Uy;
 				}
-				if (localPostion.y < Piece_Dy) {
-					localPostion.y = Piece_Dy;
+				if (localPosition.y < Piece_Dy) {
+					localPosition.y = Piece_Dy;
 				}
-				o_singlegame.transform.parent.localPosition = localPostion;
+				o_singlegame.transform.parent.localPosition = localPosition;
 			}
 		} else if (WIN) {
-			IntGame ();
+			InitGame ();
 			WIN = false;
 		}
 	}
@@ -289,13 +289,13 @@ public class UISinglegame : MonoBehaviour
 	/// neighbours plus num make five and set WIN.
 	/// </summary>
 	void Judge(int num ,int index){
-		int commxn = 0;
+		int count = 0;
 		
 		for (int i =1; i<=5; i++) {
 			if ((num % 15) -i >= 0) {
 				// The row check keeps the scan from wrapping onto the previous row.
 				if((Chessboard[num-i] == index ) && (((num-i)/15) == (num/15))){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
@@ -304,19 +304,19 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num % 15) +i < 15) {
 				if((Chessboard[num+i] == index ) && (((num+i)/15) == (num/15))){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
 		}
-		if (commxn >= 4)
+		if (count >= 4)
 			WIN = true;
 		
-		commxn = 0;
+		count = 0;
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) -i >= 0) {
 				if((Chessboard[num-i*15] == index ) && (((num-i*15)%15) == (num%15))){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
@@ -324,21 +324,21 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) +i < 15) {
 				if((Chessboard[num+i*15] == index ) && (((num+i*15)%15) == (num%15))){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
 		}
-		if (commxn >= 4)
+		if (count >= 4)
 			WIN = true;
 		
-		commxn = 0;
+		count = 0;
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) -i >= 0 && (num % 15) - i >= 0) {
 				// Diagonal steps of 16 (down-right) and 14 (down-left) stay in bounds because both
 				// row and column are range-checked.
 				if((Chessboard[num -i*16] == index )){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
@@ -346,19 +346,19 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) +i < 15 && (num % 15) + i < 15) {
 				if((Chessboard[num +i*16] == index )){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
 		}
-		if (commxn >= 4)
+		if (count >= 4)
 			WIN = true;
 		
-		commxn = 0;
+		count = 0;
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) -i >= 0 && (num % 15) + i < 15) {
 				if((Chessboard[num -i*14] == index )){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
@@ -366,12 +366,12 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) +i < 15 && (num % 15) - i >=0) {
 				if((Chessboard[num +i*14] == index )){
-					commxn += 1;
+					count += 1;
 				}else
 					break;
 			}
 		}
-		if (commxn >= 4)
+		if (count >= 4)
 			WIN = true;
 		
 		if (WIN) {
@@ -383,7 +383,7 @@ public class UISinglegame : MonoBehaviour
 			o_clock [index % 2].SetActive (false);
 			o_clock [(index + 1) % 2].SetActive (false);
 		} else {
-			if (Pieve_choice == 1) {
+			if (Piece_choice == 1) {
 				o_clock [(index + 1) % 2].GetComponent<UIClock> ().SetTimer (30000);
 				o_clock [index % 2].GetComponent<UIClock> ().SetTimer (0);
 				o_clock [index % 2].SetActive (false);
@@ -410,9 +410,9 @@ public class UISinglegame : MonoBehaviour
 			AI ( 0 , 0, 0);
 		} else {
 			if(piece_count > 1)
-				num = Save_Piece [piece_count - Pieve_choice];
+				num = Save_Piece [piece_count - Piece_choice];
 			if(AI ( 2 , 1, num)){
-				for (int i =Pieve_choice; i<= piece_count; i+=2) {
+				for (int i =Piece_choice; i<= piece_count; i+=2) {
 					if(piece_count - i>=0){
 						num = Save_Piece [piece_count - i];
 						if(AI ( 0 , 0 ,num))
@@ -434,7 +434,7 @@ public class UISinglegame : MonoBehaviour
 	/// extend a p-coloured line through num and returns true when no move was made.
 	/// </summary>
 	bool AI(int p ,int o, int num){
-		int commxn = 0;
+		int count = 0;
 		int End_Add = 0;
 		
 		bool  p_start = false;
@@ -448,15 +448,15 @@ public class UISinglegame : MonoBehaviour
 					Piece_chance = true;
 					return false;
 				}else
-					commxn = 0;
+					count = 0;
 			}else{
-				commxn = 1;
+				count = 1;
 				
 				if(piece_count >1)
-					commxn =2;
+					count =2;
 			}
 			
-			num = Save_Piece [piece_count - commxn];
+			num = Save_Piece [piece_count - count];
 			if(num%15 - 1 >=0 && num%15 + 1 < 15){
 				
 				if(Chessboard[num - 1] == 0){
@@ -516,13 +516,13 @@ public class UISinglegame : MonoBehaviour
 				}
 			}
 			
-			System.Random Random_Sure = new System.Random();
-			num = Random_Sure.Next(225);
+			System.Random random = new System.Random();
+			num = random.Next(225);
 			// Random retries are capped at 999; if every try hits an occupied cell, no move is
 			// made and true is returned.
 			for (int i=0;i<999;i++) {
 				if(Chessboard[num] != 0){
-					num = Random_Sure.Next(225);
+					num = random.Next(225);
 					Debug.Log ("num========"+num);
 				}
 				else
@@ -543,7 +543,7 @@ public class UISinglegame : MonoBehaviour
 				// End_Add records the empty cell at the end of the run, which is where the stone
 				// goes if the run is long enough.
 				if((Chessboard[num-i] == p  ) && (((num-i)/15) == (num/15))&& Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num-i] == 0)
 						End_Add = num-i;
@@ -559,37 +559,37 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num % 15) +i < 15) {
 				if((Chessboard[num+i] == p ) && (((num+i)/15) == (num/15)) && Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num+i] == 0)
 						End_Add = num+i;
 					else if(Chessboard[num+i] == o && p_start){
 						// A run blocked by o or by the edge on both ends is worth nothing, so
-						// commxn is reset.
-						commxn = 0;
+						// count is reset.
+						count = 0;
 					}
 					break;
 				}
 			}else{
 				if(p_start){
-					commxn = 0;
+					count = 0;
 				}
 			}
 			
 		}
-		if (commxn >= p){
+		if (count >= p){
 			Down_Piece (piece_count,End_Add);
 			Piece_chance = true;
 			return false;
 		}
 		Debug.Log("AI===2");
 		
-		commxn = 0;
+		count = 0;
 		p_start = false;
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) -i >= 0) {
 				if((Chessboard[num-i*15] == p ) && (((num-i*15)%15) == (num%15)) && Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num-i*15] == 0)
 						End_Add = num-i*15;
@@ -604,35 +604,35 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) +i < 15) {
 				if((Chessboard[num+i*15] == p) && (((num+i*15)%15) == (num%15)) && Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num+i*15] == 0)
 						End_Add = num+i*15;
 					else if(Chessboard[num+i*15] == o && p_start){
-						commxn = 0;
+						count = 0;
 					}
 					break;
 				}
 			}else{
 				if(p_start){
-					commxn = 0;
+					count = 0;
 				}
 			}
 		}
-		if (commxn >= p){
+		if (count >= p){
 			Down_Piece (piece_count,End_Add);
 			Piece_chance = true;
 			return false;
 		}
 		Debug.Log("AI===3");
 		
-		commxn = 0;
+		count = 0;
 		
 		p_start = false;
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) -i >= 0 && (num % 15) - i >= 0) {
 				if((Chessboard[num -i*16] == p) && Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num -i*16] == 0)
 						End_Add = num -i*16;
@@ -647,36 +647,36 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) +i < 15 && (num % 15) + i < 15) {
 				if((Chessboard[num +i*16] == p)  && Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num +i*16] == 0)
 						End_Add = num +i*16;
 					else if(Chessboard[num+i*16] == o && p_start){
-						commxn = 0;
+						count = 0;
 					}
 					break;
 				}
 			}else{
 				if(p_start){
-					commxn = 0;
+					count = 0;
 				}
 			}
 			
 		}
-		if (commxn >= p){
+		if (count >= p){
 			Down_Piece (piece_count,End_Add);
 			Piece_chance = true;
 			return false;
 		}
 		Debug.Log("AI===4");
 		
-		commxn = 0;
+		count = 0;
 		
 		p_start = false;
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) -i >= 0 && (num % 15) + i < 15) {
 				if((Chessboard[num -i*14] == p)  && Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num -i*14] == 0)
 						End_Add = num -i*14;
@@ -691,22 +691,22 @@ public class UISinglegame : MonoBehaviour
 		for (int i =1; i<=5; i++) {
 			if ((num / 15) +i < 15 && (num % 15) - i >= 0) {
 				if((Chessboard[num +i*14] == p ) && Chessboard[num] != o){
-					commxn += 1;
+					count += 1;
 				}else{
 					if(Chessboard[num +i*14] == 0)
 						End_Add = num +i*14;
 					else if(Chessboard[num+i*14] == o   && p_start){
-						commxn = 0;
+						count = 0;
 					}
 					break;
 				}
 			}else{
 				if(p_start){
-					commxn = 0;
+					count = 0;
 				}
 			}
 		}
-		if (commxn >= p){
+		if (count >= p){
 			Down_Piece (piece_count,End_Add);
 			Piece_chance = true;
 			return false;
