@@ -33,7 +33,7 @@ public class UIAward : MonoBehaviour
 		GameEngine.Instance.AddSystemEventHandle(SystemEvents.CONNECT_FAIL    , OnConnectFail);
 		GameEngine.Instance.AddSystemEventHandle(SystemEvents.DISCONNECT      , OnDisConnect);
 
-		GameEngine.Instance.AddPacketHandle(20, OnExtraResp);
+		GameEngine.Instance.AddPacketHandle(MainCmd.MDM_GP_EXTRA, OnExtraResp);
 	}
 	//RMB充值的 请求验证。
 	void OnDrawOKIvk()
@@ -191,7 +191,7 @@ public class UIAward : MonoBehaviour
 		try 
 		{
 			NPacket packet      = NPacketPool.GetEnablePacket();
-			packet.CreateHead(20, 23);
+			packet.CreateHead(MainCmd.MDM_GP_EXTRA, ExtraCmd.SUB_GP_EXP_BUY_AWARD);
 			packet.AddUInt(GameEngine.Instance.MyUser.Userid);
 			packet.AddInt((int)_Type);
 			GameEngine.Instance.Send(packet);
@@ -215,7 +215,7 @@ public class UIAward : MonoBehaviour
 	{
 		switch(subcmd)
 		{
-			case 23:				//兑换成功
+			case ExtraCmd.SUB_GP_EXP_BUY_AWARD:				//兑换成功
 			{
 				//保存并更新本地数据
 				packet.BeginRead();

@@ -127,11 +127,11 @@ public class UILogin : MonoBehaviour
         }
     }
 
-    private void Java_Get(string name1)
+    private void Java_Get(string uid)
     {
-        if (name1 != "")
+        if (uid != "")
         {
-            StartCoroutine(GetUser(name1));
+            StartCoroutine(GetUser(uid));
 
         }
         else
@@ -141,14 +141,14 @@ public class UILogin : MonoBehaviour
     }
 
 
-    IEnumerator GetUser(string username_mi)
+    IEnumerator GetUser(string uid)
     {
         string normalUrl = "http://" + GameConfig.Instance.LogonServer + "/web/LoginUId.aspx";
         WWWForm form = new WWWForm();
-        form.AddField("UserId", username_mi);
+        form.AddField("UserId", uid);
         form.AddField("PlatFormId", "09");
 
-        WWW www = new WWW(normalUrl.ToString(), form);
+        WWW www = new WWW(normalUrl, form);
         yield return www;
 
         if (www.error != null)
@@ -157,19 +157,18 @@ public class UILogin : MonoBehaviour
         }
         else
         {
-            string txtContent = www.text.ToString();
-            int un = txtContent.IndexOf(',');
+            string txtContent = www.text;
 
-            if (un >= 0)
+            if (txtContent.IndexOf(',') >= 0)
             {
                 string[] arrayitem = txtContent.Split(',');
-                _strPassport = arrayitem[0].ToString();
-                _strUsername = arrayitem[1].ToString();
+                _strPassport = arrayitem[0];
+                _strUsername = arrayitem[1];
                 OnLoginIvk1();
             }
             else
             {
-                UId = www.text.ToString();
+                UId = www.text;
                 OnRegIvk();
             }
         }
@@ -314,8 +313,8 @@ public class UILogin : MonoBehaviour
                 {
                     string strPass = Shared.Helper.GetMD5Hash(_strRealPass);
                     Shared.NPacket loginPacket = Shared.NPacketPool.GetEnablePacket();
-                    loginPacket.CreateHead(Shared.TagDefine.AccountSystemCommand, 1);
-                    loginPacket.AddUInt(503);
+                    loginPacket.CreateHead(Shared.TagDefine.AccountSystemCommand, Shared.SubCommand.SUB_GP_LOGON_ACCOUNTS);
+                    loginPacket.AddUInt(Logic.GameLogic.KIND_ID);
                     loginPacket.AddString(_strPassport, 32);
                     loginPacket.AddString(strPass, 33);
                     Logic.GameEngine.Instance.Send(loginPacket);
@@ -332,7 +331,7 @@ public class UILogin : MonoBehaviour
                 {
                     string strPass = Shared.Helper.GetMD5Hash(_strRealPass);
                     Shared.NPacket regPacket = Shared.NPacketPool.GetEnablePacket();
-                    regPacket.CreateHead(Shared.TagDefine.AccountSystemCommand, 3);
+                    regPacket.CreateHead(Shared.TagDefine.AccountSystemCommand, Shared.SubCommand.SUB_GP_REGISTER_ACCOUNTS);
                     regPacket.AddUInt(Shared.Config.Instance.Version);
                     regPacket.AddString(_strEmail, 32);
                     regPacket.AddString(_strPassport, 32);

@@ -47,7 +47,7 @@ public class UIRank : MonoBehaviour
         string normalUrl = "http://" + GameConfig.Instance.LogonServer + "/web/Rankings.aspx";
         WWWForm form = new WWWForm();
         form.AddField("option", "LANDADEX_xiangqi");
-        WWW www = new WWW(normalUrl.ToString(), form); //通过WWW来发送请求 
+        WWW www = new WWW(normalUrl, form); //通过WWW来发送请求 
         yield return www;
 
         if (www.error != null)
@@ -82,7 +82,7 @@ public class UIRank : MonoBehaviour
         string strNick = strRankField[0];
         string strScore = strRankField.Length > 1 ? strRankField[1] : "";
         o_user_nick[idx].GetComponent<UILabel>().text = strNick;
-        o_user_score[idx].GetComponent<UILabel>().text = strScore.ToString();
+        o_user_score[idx].GetComponent<UILabel>().text = strScore;
     }
 
     #region notic

@@ -13,7 +13,7 @@ public class UIServer : MonoBehaviour
     void Start()
     {
         
-        StartCoroutine(WebLoadRankData());
+        StartCoroutine(WebLoadNoticeData());
         SetSelfView();
     }
     void Update()
@@ -48,7 +48,7 @@ public class UIServer : MonoBehaviour
         }
         else
         {
-            EnterSever(5031);
+            EnterServer(5031);
         }
     }
 
@@ -60,7 +60,7 @@ public class UIServer : MonoBehaviour
         }
         else
         {
-            EnterSever(5032);
+            EnterServer(5032);
         }
     }
 
@@ -72,7 +72,7 @@ public class UIServer : MonoBehaviour
         }
         else
         {
-            EnterSever(5033);
+            EnterServer(5033);
         }
     }
 
@@ -100,7 +100,7 @@ public class UIServer : MonoBehaviour
 		Logic.GameEngine.Instance.Invoke("close");
     }
 
-    void EnterSever(ushort wLevel)
+    void EnterServer(ushort wLevel)
     {
         UILoading.Instance.Show(true);
         RegisterEvent();
@@ -212,7 +212,7 @@ public class UIServer : MonoBehaviour
         GameObject.Find("scene_server/dlg_bottom_bar/name/lbl_nick").GetComponent<UILabel>().text =
             Logic.GameEngine.Instance.MyUser.Username;
         GameObject.Find("scene_server/dlg_bottom_bar/chenghao/lbl_nick").GetComponent<UILabel>().text =
-           GameConfig.Instance.GetLevelDesc((int)Logic.GameEngine.Instance.MyUser.GameScore).ToString();
+           GameConfig.Instance.GetLevelDesc((int)Logic.GameEngine.Instance.MyUser.GameScore);
         GameObject.Find("scene_server/dlg_bottom_bar/lick/lbl_money").GetComponent<UILabel>().text =
             Logic.GameEngine.Instance.MyUser.Exp.ToString();
         GameObject.Find("scene_server/dlg_bottom_bar/money/lbl_money").GetComponent<UILabel>().text = 
@@ -237,23 +237,20 @@ public class UIServer : MonoBehaviour
 		{
 			using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				string str1 = Logic.GameEngine.Instance.MyUser.Userid.ToString();
-				string str2, str3, str4;
-				ushort TableId = 503;
-				str2 = TableId.ToString();
-				str3 = Logic.GameEngine.Instance.MyUser.Username;
-				str4 = str1.ToString() + "," + str2.ToString() + "," + str3.ToString();
-				jo.Call("kuozhan", string.Empty + str4);
+				string strUserId = Logic.GameEngine.Instance.MyUser.Userid.ToString();
+				string strKindId = Logic.GameLogic.KIND_ID.ToString();
+				string strNick = Logic.GameEngine.Instance.MyUser.Username;
+				jo.Call("kuozhan", strUserId + "," + strKindId + "," + strNick);
 			}
 		}
 	}
 
-    IEnumerator WebLoadRankData()
+    IEnumerator WebLoadNoticeData()
     {
         string normalUrl = "http://" + GameConfig.Instance.LogonServer + "/web/G_Notice.aspx";
         WWWForm form = new WWWForm();
         form.AddField("gametype", "Xq_tuhao");
-        WWW www = new WWW(normalUrl.ToString(), form); //通过WWW来发送请求 
+        WWW www = new WWW(normalUrl, form); //通过WWW来发送请求 
         yield return www;
 
         if (www.error != null)
@@ -262,7 +259,7 @@ public class UIServer : MonoBehaviour
         }
         else
         {
-            notice_lbl_Msg.GetComponent<UILabel>().text = www.text.ToString();
+            notice_lbl_Msg.GetComponent<UILabel>().text = www.text;
             notice_msg.SetActive(true);
         }
     }

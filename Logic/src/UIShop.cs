@@ -10,7 +10,7 @@ public class UIShop : MonoBehaviour
     GameObject msgbox;
     GameObject shop1;
     GameObject shop2; 
-    GameObject Lable;
+    GameObject Label;
 
     int[] Exp =
         {
@@ -34,7 +34,7 @@ public class UIShop : MonoBehaviour
         msgbox = GameObject.Find ("scene_shop/msgbox"); 
         shop1 = GameObject.Find ("scene_shop/btn_shop1");
         shop2 = GameObject.Find ("scene_shop/btn_shop2");
-		Lable = GameObject.Find ("scene_shop/Label");
+		Label = GameObject.Find ("scene_shop/Label");
         msgbox.SetActive(false);
     }
 
@@ -55,7 +55,7 @@ public class UIShop : MonoBehaviour
         Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.CONNECT_SUCCESS, new SystemEventHandle(OnConnectSuccess));
         Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.CONNECT_FAIL, new SystemEventHandle(OnConnectFail));
         Logic.GameEngine.Instance.AddSystemEventHandle(SystemEvents.DISCONNECT, new SystemEventHandle(OnDisConnect));
-        Logic.GameEngine.Instance.AddPacketHandle((ushort)MainCmd.MDM_GP_EXTRA, OnExtraResp);
+        Logic.GameEngine.Instance.AddPacketHandle(MainCmd.MDM_GP_EXTRA, OnExtraResp);
     }
 
     void OnBuyMoneyIvk()
@@ -96,7 +96,7 @@ public class UIShop : MonoBehaviour
             if (_State == BuyType.BS)
             {
                 NPacket packet = NPacketPool.GetEnablePacket();
-                packet.CreateHead((ushort)MainCmd.MDM_GP_EXTRA, ExtraCmd.SUB_GP_EXP_BUY_SCORE);
+                packet.CreateHead(MainCmd.MDM_GP_EXTRA, ExtraCmd.SUB_GP_EXP_BUY_SCORE);
                 packet.AddUInt(Logic.GameEngine.Instance.MyUser.Userid);
                 packet.AddInt(300);
                 Logic.GameEngine.Instance.Send(packet, 0);
@@ -124,10 +124,10 @@ public class UIShop : MonoBehaviour
         {
             case ExtraCmd.SUB_GP_EXP_BUY_SCORE:
                 packet.BeginRead();
-                int CityScore = packet.GetInt();
-                    if (CityScore > 0)
+                int nScore = packet.GetInt();
+                    if (nScore > 0)
                     {
-                        Logic.GameEngine.Instance.MyUser.GameScore = (uint)CityScore;
+                        Logic.GameEngine.Instance.MyUser.GameScore = (uint)nScore;
                         if (Logic.GameEngine.Instance.MyUser.Exp < 300)
                         {
                             Logic.GameEngine.Instance.MyUser.Exp = 0;
@@ -173,7 +173,7 @@ public class UIShop : MonoBehaviour
         msgbox.SetActive(false);
         shop2.SetActive(false);
         shop1.SetActive(true);
-        Lable.GetComponent<UILabel>().text = "1/2";
+        Label.GetComponent<UILabel>().text = "1/2";
     }
 
     void OnShopIvk(GameObject gobj)
@@ -212,7 +212,7 @@ public class UIShop : MonoBehaviour
     void OnPieceREQCancelIvk()
     {
         NPacket packet = NPacketPool.GetEnablePacket();
-        packet.CreateHead(100, 6);
+        packet.CreateHead((ushort)ProtocolCmd.MDM_GF_GAME, SubCmd.SUB_C_PEACE_ANSWER);
         packet.Addbyte(0);
         Logic.GameEngine.Instance.Send(packet, 100);
 
@@ -234,7 +234,7 @@ public class UIShop : MonoBehaviour
                 return;
             }
             
-            foreach (char c in phones.ToCharArray())
+            foreach (char c in phones)
             {
                 if (c < '0' || c > '9'||phones.Length != 11)
                 {
@@ -301,13 +301,13 @@ public class UIShop : MonoBehaviour
         {
             shop2.SetActive(true);
             shop1.SetActive(false);
-			Lable.GetComponent<UILabel>().text = "2/2";
+			Label.GetComponent<UILabel>().text = "2/2";
         }
         else
         {
             shop1.SetActive(true);
             shop2.SetActive(false);
-			Lable.GetComponent<UILabel>().text = "1/2";
+			Label.GetComponent<UILabel>().text = "1/2";
         }
     }
 }
